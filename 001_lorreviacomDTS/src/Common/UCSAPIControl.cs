@@ -78,7 +78,6 @@ namespace lorrevia.com.DTS.Common
             APIPrimaryOwnerCD = inAPIPrimaryOwnerCD;
             APIAccessID = inAPIAccessID;
             APIAccessPassword = inAPIAccessPassword;
-            BadRequest2Throw = false;
 
             m_UCSRestClient = null;
         }
@@ -183,14 +182,15 @@ namespace lorrevia.com.DTS.Common
                     // description and the message, and the caller receives
                     // UCSAPIControlBadRequest.
                     WriteErrorMessage("CallAPI", 5000, new string[] { inBadRequestException.UCSResultInfo.BadRequest_ErrorCD.ToString(), inBadRequestException.UCSResultInfo.BadRequest_Description, inBadRequestException.Message });
-                    throw new UCSAPIControlBadRequest("API BadRequest" + Environment.NewLine + "[" + inBadRequestException.UCSResultInfo.BadRequest_ErrorCD.ToString() + "]" + inBadRequestException.UCSResultInfo.BadRequest_Description);
+                    throw new UCSAPIControlBadRequest("API BadRequest" + Environment.NewLine + "[" + inBadRequestException.UCSResultInfo.BadRequest_ErrorCD.ToString() + "]" + inBadRequestException.UCSResultInfo.BadRequest_Description, inBadRequestException);
                 }
                 catch (UCSUnauthorizedException inUnauthorizedException)
                 {
                     // A 401 is not retried either, because the same credentials would be sent
-                    // again. It is reported as UCSAPIControlBadRequest too.
+                    // again. It is reported as UCSAPIControlBadRequest too, with the 401 kept as
+                    // InnerException for UCSAPIControl4Enqueue.CheckUnauthorized.
                     WriteErrorMessage("CallAPI", 5010, new string[] { inUnauthorizedException.Message });
-                    throw new UCSAPIControlBadRequest("API Unauthorized Exception");
+                    throw new UCSAPIControlBadRequest("API Unauthorized Exception", inUnauthorizedException);
                 }
                 catch (Exception inException)
                 {

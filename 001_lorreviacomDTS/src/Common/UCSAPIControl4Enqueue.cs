@@ -117,6 +117,15 @@ namespace lorrevia.com.DTS.Common
             : base(inMessage)
         {
         }
+        /// <summary>
+        /// コンストラクタ
+        /// </summary>
+        /// <param name="inMessage">エラーメッセージ</param>
+        /// <param name="inInnerException">原因の例外</param>
+        public UCSAPIControlException(string inMessage, Exception inInnerException)
+            : base(inMessage, inInnerException)
+        {
+        }
     }
     /// <summary>
     /// IF 実施 BadRequest 例外
@@ -129,6 +138,15 @@ namespace lorrevia.com.DTS.Common
         /// <param name="inMessage">エラーメッセージ</param>
         public UCSAPIControlBadRequest(string inMessage)
             : base(inMessage)
+        {
+        }
+        /// <summary>
+        /// コンストラクタ
+        /// </summary>
+        /// <param name="inMessage">エラーメッセージ</param>
+        /// <param name="inInnerException">原因の例外</param>
+        public UCSAPIControlBadRequest(string inMessage, Exception inInnerException)
+            : base(inMessage, inInnerException)
         {
         }
     }
