@@ -55,7 +55,7 @@ namespace Tests
                 KeyFile keyFile2nd = new KeyFile(result.KeyFileString);
                 KeyRec keyRec = keyFile2nd.KeyRecs.Single();
 
-                S3Client s3 = new S3Client();
+                S3Client s3 = new S3Client(result.S3RegionSystemName);
                 S3ResultInfo piece = s3.Get(result.S3BucketName, "/" + keyRec.AccessKey, null, new Dictionary<string, string>());
                 Assert.Equal(HttpStatusCode.OK, piece.HttpStatus);
                 byte[] plainKeyFile = keyRec.Decode(piece.Content);
@@ -87,7 +87,7 @@ namespace Tests
                 JsonDownload_Start_Result result = JsonDownload_Start_Result.GetObject(control.CallAPI_RetryControl(c => c.Post(OwnerPath("Downloads"), start)).Content);
                 Assert.True(result.S3ServerSideEncoding);
                 KeyRec keyRec = new KeyFile(result.KeyFileString).KeyRecs[0];
-                S3Client s3 = new S3Client();
+                S3Client s3 = new S3Client(result.S3RegionSystemName);
                 Assert.Equal(HttpStatusCode.Forbidden, s3.Get(result.S3BucketName, "/" + keyRec.AccessKey, null, null).HttpStatus);
                 Dictionary<string, string> headers = new Dictionary<string, string>();
                 s3.SetEncryptHeaders(keyRec.EncodeKey, headers);

@@ -15,5 +15,9 @@ namespace lorrevia.com.DTS.Download {
 		/// 再開起動
 		/// </summary>
 		Restart = 300,
+		/// <summary>
+		/// アップロード終了時刻順の起動
+		/// </summary>
+		Upload = 400,
 	}
 }

@@ -22,10 +22,12 @@ namespace lorrevia.com.AWS.Common
         public const string c_FileName = "AWSCommon.ini";
 
         public string Endpoint { get; private set; }
+        public string RegionSystemName { get; private set; }
         public int TimeoutMilliseconds { get; set; }
 
-        public S3Client()
+        public S3Client(string inRegionSystemName)
         {
+            RegionSystemName = inRegionSystemName;
             INIFile file = new INIFile(BRGEnvironments.GetSystemFolder("AWS", "INI").FullName, c_FileName, false);
             Endpoint = file["S3Endpoint"].GetStringSingleValue(string.Empty).TrimEnd('/');
             TimeoutMilliseconds = 120000;

@@ -1,0 +1,49 @@
+using lorrevia.com.DTS.Json;
+
+namespace lorrevia.com.DTS.Common
+{
+    /// <summary>
+    /// ストレージアクセス情報
+    /// </summary>
+    public class StorageAccessInfo
+    {
+        /// <summary>
+        /// true:サーバー側で復号 false:クライアント側で復号
+        /// </summary>
+        public bool ServerSideEncoding { get; private set; }
+        /// <summary>
+        /// S3 のサーバー側暗号化 (SSE-C) を使うか
+        /// </summary>
+        public bool S3ServerSideEncoding { get; private set; }
+        /// <summary>
+        /// S3 リージョン
+        /// </summary>
+        public string S3RegionSystemName { get; private set; }
+        /// <summary>
+        /// S3 バケット名
+        /// </summary>
+        public string S3BucketName { get; private set; }
+
+        /// <summary>
+        /// ダウンロード開始の実行結果から
+        /// </summary>
+        public StorageAccessInfo(JsonDownload_Start_Result inResult)
+            : this(inResult.ServerSideEncoding, inResult.S3ServerSideEncoding, inResult.S3RegionSystemName, inResult.S3BucketName)
+        {
+        }
+        /// <summary>
+        /// ダウンロード再開の実行結果から
+        /// </summary>
+        public StorageAccessInfo(JsonDownload_Restart_Result inResult)
+            : this(inResult.ServerSideEncoding, inResult.S3ServerSideEncoding, inResult.S3RegionSystemName, inResult.S3BucketName)
+        {
+        }
+        private StorageAccessInfo(bool inServerSideEncoding, bool inS3ServerSideEncoding, string inS3RegionSystemName, string inS3BucketName)
+        {
+            ServerSideEncoding = inServerSideEncoding;
+            S3ServerSideEncoding = inS3ServerSideEncoding;
+            S3RegionSystemName = inS3RegionSystemName;
+            S3BucketName = inS3BucketName;
+        }
+    }
+}
