@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Linq;
+using System.IO;
 using System.ServiceProcess;
 using System.Threading;
 
@@ -156,10 +157,20 @@ namespace lorrevia.com.Bridge.Common
             }
         }
 
-        /// <summary>Stops this service (from another thread, since the caller may be one the stop waits for).</summary>
+        /// <summary>
+        /// Stops this service (from another thread, since the caller may be one the stop waits for). A Windows host
+        /// ends the process when its service stops; mono-service does not, so under it the process ends here.
+        /// </summary>
         public void StopMyService()
         {
-            new Thread(Stop).Start();
+            new Thread(() =>
+            {
+                Stop();
+                if (Path.GetFileName(Environment.GetCommandLineArgs()[0]) == "mono-service.exe")
+                {
+                    Environment.Exit(0);
+                }
+            }).Start();
         }
 
         protected override void OnStart(string[] args)
