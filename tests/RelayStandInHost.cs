@@ -18,6 +18,8 @@ namespace Tests
         public const string ClientDatasetID = "0123456789ABCDEF0123456789ABCDE1";
         public const string ServerDatasetID = "0123456789ABCDEF0123456789ABCDE2";
         public const string ClosedDatasetID = "0123456789ABCDEF0123456789ABCDE3";
+        public const string PipelineDatasetID = "0123456789ABCDEF0123456789ABCDE4";
+        public const string RestartDatasetID = "0123456789ABCDEF0123456789ABCDE5";
 
         private static string s_DataFolder;
         private static int s_Port;
@@ -49,7 +51,9 @@ namespace Tests
                 "owner," + OwnerCD + ",relay-user,relay-pass",
                 "dataset," + OwnerCD + "," + ClientDatasetID + ",DS01,Client encoded,200,100,true,false",
                 "dataset," + OwnerCD + "," + ServerDatasetID + ",DS02,Server encoded,200,100,true,true",
-                "dataset," + OwnerCD + "," + ClosedDatasetID + ",DS03,Closed,100,,false,false"));
+                "dataset," + OwnerCD + "," + ClosedDatasetID + ",DS03,Closed,100,,false,false",
+                "dataset," + OwnerCD + "," + PipelineDatasetID + ",DS04,Pipeline,200,100,true,false",
+                "dataset," + OwnerCD + "," + RestartDatasetID + ",DS05,Restart,200,100,true,false"));
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             s_Port = ((IPEndPoint)probe.LocalEndpoint).Port;
