@@ -61,7 +61,9 @@ namespace Tests
 
             string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RelayStandIn.exe");
             Process process = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" " + s_Port + " \"" + data + "\"") { UseShellExecute = false });
-            AppDomain.CurrentDomain.ProcessExit += (sender, e) => { try { process.Kill(); } catch (Exception) { } };
+            EventHandler stop = (sender, e) => { try { process.Kill(); } catch (Exception) { } };
+            AppDomain.CurrentDomain.ProcessExit += stop;
+            AppDomain.CurrentDomain.DomainUnload += stop;
             for (int i = 0; ; i++)
             {
                 try

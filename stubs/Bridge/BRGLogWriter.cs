@@ -47,6 +47,12 @@ namespace lorrevia.com.Bridge.Common
 
         public virtual string GetMessage(int inMessageCD, string[] inValues)
         {
+            return FormatMessage(inMessageCD, inValues);
+        }
+
+        /// <summary>A message as its code and its values: "[code] value | value".</summary>
+        public static string FormatMessage(int inMessageCD, string[] inValues)
+        {
             string text = "[" + inMessageCD.ToString() + "]";
             if (inValues != null && inValues.Length > 0)
             {
