@@ -79,19 +79,7 @@ namespace lorrevia.com.AWS.Common
                     request.Headers[header.Key] = header.Value;
                 }
             }
-            HttpWebResponse response;
-            try
-            {
-                response = (HttpWebResponse)request.GetResponse();
-            }
-            catch (WebException exception)
-            {
-                if (exception.Response == null)
-                {
-                    throw;
-                }
-                response = (HttpWebResponse)exception.Response;
-            }
+            HttpWebResponse response = WebResponseMethod.GetAnyResponse(request);
             using (response)
             using (MemoryStream content = new MemoryStream())
             {

@@ -216,12 +216,7 @@ namespace RelayStandIn
                 };
                 string keyFile2nd = m_Data.PrepareKeyFile2nd(upload);
                 m_Data.AddDownload(new DownloadRecord { OwnerID = owner.OwnerID, Download = download, CreateTicks = DateTime.UtcNow.Ticks });
-                Answer(response, HttpStatusCode.OK, new JsonDownload_Start_Result
-                {
-                    DownloadID = download.DownloadID, KeyFileString = keyFile2nd, AllowPipelineDownload = upload.Status == RelayData.c_Status_Uploading,
-                    ServerSideEncoding = upload.Dataset.ServerSideEncoding, S3ServerSideEncoding = upload.Dataset.ServerSideEncoding,
-                    S3RegionSystemName = RelayData.c_Region, S3BucketName = RelayData.c_Bucket,
-                });
+                Answer(response, HttpStatusCode.OK, StorageResult(new JsonDownload_Start_Result { DownloadID = download.DownloadID }, upload, keyFile2nd));
             }
             else if ((part = Regex.Match(rest, "^Downloads/(?<id>[0-9A-Fa-f]{32})(?<action>/Agent|/HeartBeat)?$")).Success && method == (part.Groups["action"].Success ? "PUT" : "POST"))
             {
@@ -278,12 +273,19 @@ namespace RelayStandIn
                 BadRequest(inResponse, DownloadSRVResult.NE_NO_UPLOAD, "Upload not found");
                 return;
             }
-            Answer(inResponse, HttpStatusCode.OK, new JsonDownload_Restart_Result
-            {
-                KeyFileString = m_Data.PrepareKeyFile2nd(upload), AllowPipelineDownload = upload.Status == RelayData.c_Status_Uploading,
-                ServerSideEncoding = upload.Dataset.ServerSideEncoding, S3ServerSideEncoding = upload.Dataset.ServerSideEncoding,
-                S3RegionSystemName = RelayData.c_Region, S3BucketName = RelayData.c_Bucket,
-            });
+            Answer(inResponse, HttpStatusCode.OK, StorageResult(new JsonDownload_Restart_Result(), upload, m_Data.PrepareKeyFile2nd(upload)));
+        }
+
+        /// <summary>The key text and storage fields of a start or restart answer.</summary>
+        private static T StorageResult<T>(T inResult, Upload inUpload, string inKeyFile2nd) where T : JsonDownload_Restart_Result
+        {
+            inResult.KeyFileString = inKeyFile2nd;
+            inResult.AllowPipelineDownload = inUpload.Status == RelayData.c_Status_Uploading;
+            inResult.ServerSideEncoding = inUpload.Dataset.ServerSideEncoding;
+            inResult.S3ServerSideEncoding = inUpload.Dataset.ServerSideEncoding;
+            inResult.S3RegionSystemName = RelayData.c_Region;
+            inResult.S3BucketName = RelayData.c_Bucket;
+            return inResult;
         }
 
         /// <summary>Uploads of one dataset by Status (700 complete, 100 in progress), end time window and SortOrder (300: end time, else name).</summary>

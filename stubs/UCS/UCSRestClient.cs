@@ -139,19 +139,7 @@ namespace lorrevia.com.UCS.Rest
                     stream.Write(body, 0, body.Length);
                 }
             }
-            HttpWebResponse response;
-            try
-            {
-                response = (HttpWebResponse)request.GetResponse();
-            }
-            catch (WebException exception)
-            {
-                if (exception.Response == null)
-                {
-                    throw;
-                }
-                response = (HttpWebResponse)exception.Response;
-            }
+            HttpWebResponse response = WebResponseMethod.GetAnyResponse(request);
             UCSResultInfo result = new UCSResultInfo();
             using (response)
             using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))

@@ -25,25 +25,14 @@ namespace lorrevia.com.DTS.Common
         public string S3BucketName { get; private set; }
 
         /// <summary>
-        /// ダウンロード開始の実行結果から
-        /// </summary>
-        public StorageAccessInfo(JsonDownload_Start_Result inResult)
-            : this(inResult.ServerSideEncoding, inResult.S3ServerSideEncoding, inResult.S3RegionSystemName, inResult.S3BucketName)
-        {
-        }
-        /// <summary>
-        /// ダウンロード再開の実行結果から
+        /// ダウンロード開始・再開の実行結果から
         /// </summary>
         public StorageAccessInfo(JsonDownload_Restart_Result inResult)
-            : this(inResult.ServerSideEncoding, inResult.S3ServerSideEncoding, inResult.S3RegionSystemName, inResult.S3BucketName)
         {
-        }
-        private StorageAccessInfo(bool inServerSideEncoding, bool inS3ServerSideEncoding, string inS3RegionSystemName, string inS3BucketName)
-        {
-            ServerSideEncoding = inServerSideEncoding;
-            S3ServerSideEncoding = inS3ServerSideEncoding;
-            S3RegionSystemName = inS3RegionSystemName;
-            S3BucketName = inS3BucketName;
+            ServerSideEncoding = inResult.ServerSideEncoding;
+            S3ServerSideEncoding = inResult.S3ServerSideEncoding;
+            S3RegionSystemName = inResult.S3RegionSystemName;
+            S3BucketName = inResult.S3BucketName;
         }
     }
 }

@@ -1,19 +1,17 @@
 using System.Runtime.Serialization;
 
-using lorrevia.com.Bridge.Json;
-
 namespace lorrevia.com.DTS.Json {
 	/// <summary>
-	/// ダウンロード開始の実行結果
+	/// ダウンロード開始の実行結果 (再開の実行結果とダウンロードID)
 	/// </summary>
 	[DataContract]
-	public class JsonDownload_Start_Result : JsonBase {
+	public class JsonDownload_Start_Result : JsonDownload_Restart_Result {
 		/// <summary>
 		/// JSON文字列からのインスタンス取得
 		/// </summary>
 		/// <param name="inJsonString"></param>
 		/// <returns></returns>
-		public static JsonDownload_Start_Result GetObject(string inJsonString) {
+		public static new JsonDownload_Start_Result GetObject(string inJsonString) {
 			return Deserialize<JsonDownload_Start_Result>(inJsonString);
 		}
 		/// <summary>
@@ -32,35 +30,5 @@ namespace lorrevia.com.DTS.Json {
 		/// </summary>
 		[DataMember]
 		public string DownloadID { get; set; }
-		/// <summary>
-		/// キーファイルのキー文字列(JsonDownload_Start_Result)
-		/// </summary>
-		[DataMember]
-		public string KeyFileString { get; set; }
-		/// <summary>
-		/// パイプラインダウンロードが許可されているか(JsonDownload_Start_Result)
-		/// </summary>
-		[DataMember]
-		public bool AllowPipelineDownload { get; set; }
-		/// <summary>
-		/// サーバー側で復号するか(JsonDownload_Start_Result)
-		/// </summary>
-		[DataMember]
-		public bool ServerSideEncoding { get; set; }
-		/// <summary>
-		/// S3 のサーバー側暗号化 (SSE-C) を使うか(JsonDownload_Start_Result)
-		/// </summary>
-		[DataMember]
-		public bool S3ServerSideEncoding { get; set; }
-		/// <summary>
-		/// S3 リージョン(JsonDownload_Start_Result)
-		/// </summary>
-		[DataMember]
-		public string S3RegionSystemName { get; set; }
-		/// <summary>
-		/// S3 バケット名(JsonDownload_Start_Result)
-		/// </summary>
-		[DataMember]
-		public string S3BucketName { get; set; }
 	}
 }
