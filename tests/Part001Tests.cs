@@ -39,9 +39,11 @@ namespace Tests
         public void OkAndBadRequestResultsComeBackAfterEarlierFailures()
         {
             int calls = 0;
+            bool badRequest2Throw = false;
             using (UCSAPIControl control = new UCSAPIControl("OWNER", "ID", "PW"))
             {
-                UCSResultInfo result = control.CallAPI_RetryControl(c => { if (++calls < 2) { throw new IOException("down"); } return Result(HttpStatusCode.OK); });
+                UCSResultInfo result = control.CallAPI_RetryControl(c => { badRequest2Throw = c.BadRequest2Throw; if (++calls < 2) { throw new IOException("down"); } return Result(HttpStatusCode.OK); });
+                Assert.True(badRequest2Throw);
                 Assert.Equal(HttpStatusCode.OK, result.HttpStatus);
                 Assert.Equal(HttpStatusCode.BadRequest, control.CallAPI_RetryControl(c => Result(HttpStatusCode.BadRequest)).HttpStatus);
             }
