@@ -211,15 +211,17 @@ namespace lorrevia.com.Bridge.Common
             {
                 NTServiceEventArgs e = new NTServiceEventArgs();
                 InitializeEvent(this, e);
-                if (e.Cancel || m_StopEvent.WaitOne(ServiceStartWaitSeconds * 1000))
+                if (!e.Cancel)
                 {
-                    doCancelStart(e.Cancel);
-                    return;
+                    if (m_StopEvent.WaitOne(ServiceStartWaitSeconds * 1000))
+                    {
+                        return;
+                    }
+                    MonitorStartEvent(this, e);
                 }
-                MonitorStartEvent(this, e);
                 if (e.Cancel)
                 {
-                    doCancelStart(true);
+                    StopMyService();
                     return;
                 }
                 for (int i = 0; i < WorkerThreadCount; i++)
@@ -248,14 +250,6 @@ namespace lorrevia.com.Bridge.Common
             catch (Exception exception)
             {
                 WriteExceptionMessage(exception);
-                StopMyService();
-            }
-        }
-
-        private void doCancelStart(bool inCanceled)
-        {
-            if (inCanceled)
-            {
                 StopMyService();
             }
         }
