@@ -17,6 +17,7 @@ namespace Tests
                 host.Start();
                 Assert.True(host.Process.WaitForExit(60000));
                 Assert.Contains("[900]", host.Log);
+                Assert.False(File.Exists(Path.Combine(host.Root, "service.lock")));
             }
         }
 

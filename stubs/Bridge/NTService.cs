@@ -157,20 +157,22 @@ namespace lorrevia.com.Bridge.Common
             }
         }
 
+        [System.Runtime.InteropServices.DllImport("libc")]
+        private static extern int kill(int inProcessID, int inSignal);
+
         /// <summary>
-        /// Stops this service (from another thread, since the caller may be one the stop waits for). A Windows host
-        /// ends the process when its service stops; mono-service does not, so under it the process ends here.
+        /// Stops this service (from another thread, since the caller may be one the stop waits for). Under mono-service
+        /// the stop is asked of mono-service with SIGTERM, as a stop from outside is: it runs OnStop, removes its lock
+        /// file and ends the process.
         /// </summary>
         public void StopMyService()
         {
-            new Thread(() =>
+            if (Path.GetFileName(Environment.GetCommandLineArgs()[0]) == "mono-service.exe")
             {
-                Stop();
-                if (Path.GetFileName(Environment.GetCommandLineArgs()[0]) == "mono-service.exe")
-                {
-                    Environment.Exit(0);
-                }
-            }).Start();
+                kill(Process.GetCurrentProcess().Id, 15);
+                return;
+            }
+            new Thread(Stop).Start();
         }
 
         protected override void OnStart(string[] args)
