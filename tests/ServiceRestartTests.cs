@@ -58,7 +58,7 @@ namespace Tests
         {
             using (ServiceHost host = new ServiceHost("cleanup"))
             {
-                host.WriteINI(INIDownloadSRV.c_FileName, "ServiceStartWaitSeconds_Boot=0", "CheckEnqueueIntervalMilliSeconds=500", "WorkerThreadIntervalMilliSeconds=100");
+                host.WriteINI(INIDownloadSRV.c_FileName, "ServiceStartWaitSeconds_Boot=2", "CheckEnqueueIntervalMilliSeconds=500", "WorkerThreadIntervalMilliSeconds=100");
                 host.WriteINI("DTSDownload.ini", "Remove_LogFileKeepLimitDays=7");
                 string temp = Path.Combine(host.Root, "DTS", "Temp", "DTSDownload");
                 Directory.CreateDirectory(temp);
@@ -76,6 +76,7 @@ namespace Tests
                 record[6] = "0";
                 string continueFile = Path.Combine(temp, "OWNER_1" + DownloadContinueFile.c_ContinueFileExtension);
                 File.WriteAllText(continueFile, "010000\n" + record.Base64Extension + "\n");
+                File.SetLastWriteTime(continueFile, DateTime.Now.AddHours(-1));
 
                 string log = Path.Combine(host.Root, "DTS", "Log");
                 Directory.CreateDirectory(log);
@@ -87,7 +88,11 @@ namespace Tests
                 }
 
                 host.Start();
+                // A continue file written since the start belongs to a download of this run and stays.
+                string runningContinueFile = Path.Combine(temp, "OWNER_2" + DownloadContinueFile.c_ContinueFileExtension);
+                File.WriteAllText(runningContinueFile, "010000\n" + record.Base64Extension + "\n");
                 ServiceHost.WaitFor(() => host.Log.Contains("[490]"), "the continue file cleanup ends");
+                Assert.True(File.Exists(runningContinueFile));
                 Assert.False(File.Exists(continueFile));
                 Assert.False(File.Exists(keyFile));
                 Assert.False(File.Exists(tempFile));

@@ -1,3 +1,5 @@
+using System;
+using System.Diagnostics;
 using System.IO;
 using lorrevia.com.Bridge.Common;
 
@@ -121,13 +123,17 @@ namespace lorrevia.com.DTS.Common
         protected abstract void RemoveContinueFile(string inFilePath);
 
         /// <summary>
-        /// 作業フォルダに残った継続ファイルをすべて削除する
+        /// 作業フォルダに残った継続ファイル (このプロセスの開始前に書かれたもの) をすべて削除する
         /// </summary>
         public void CleanContinueFille()
         {
+            DateTime processStartTime = Process.GetCurrentProcess().StartTime.ToUniversalTime();
             foreach (FileInfo continueFile in TempFolderInfo.GetFiles("*" + ContinueFileExtension))
             {
-                RemoveContinueFile(continueFile.FullName);
+                if (continueFile.LastWriteTimeUtc < processStartTime)
+                {
+                    RemoveContinueFile(continueFile.FullName);
+                }
             }
         }
     }
