@@ -58,7 +58,8 @@ namespace Tests
         {
             using (ServiceHost host = new ServiceHost("cleanup"))
             {
-                host.WriteINI(INIDownloadSRV.c_FileName, "ServiceStartWaitSeconds_Boot=2", "CheckEnqueueIntervalMilliSeconds=500", "WorkerThreadIntervalMilliSeconds=100");
+                host.WriteINI(INIDownloadSRV.c_FileName, "ServiceStartWaitSeconds_Boot=3", "CheckEnqueueIntervalMilliSeconds=500", "WorkerThreadIntervalMilliSeconds=100",
+                    "DatasetInfos=OWNER99,FFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFF");
                 host.WriteINI("DTSDownload.ini", "Remove_LogFileKeepLimitDays=7");
                 string temp = Path.Combine(host.Root, "DTS", "Temp", "DTSDownload");
                 Directory.CreateDirectory(temp);
@@ -80,7 +81,7 @@ namespace Tests
 
                 string log = Path.Combine(host.Root, "DTS", "Log");
                 Directory.CreateDirectory(log);
-                string[] oldLogs = { Path.Combine(log, "DTSDownloadSRV_20200101.log"), Path.Combine(log, "DTSCommon_20200101.log") };
+                string[] oldLogs = { Path.Combine(log, "DTSDownloadSRV_20200101.log"), Path.Combine(log, "DTSDownloadSetting_20200101.log"), Path.Combine(log, "DTSUploadSRV_20200101.log") };
                 foreach (string oldLog in oldLogs)
                 {
                     File.WriteAllText(oldLog, "old");
@@ -88,7 +89,9 @@ namespace Tests
                 }
 
                 host.Start();
-                // A continue file written since the start belongs to a download of this run and stays.
+                // A continue file written since the start (a second later, before the first cleanup) belongs to a
+                // download of this run and stays.
+                System.Threading.Thread.Sleep(1000);
                 string runningContinueFile = Path.Combine(temp, "OWNER_2" + DownloadContinueFile.c_ContinueFileExtension);
                 File.WriteAllText(runningContinueFile, "010000\n" + record.Base64Extension + "\n");
                 ServiceHost.WaitFor(() => host.Log.Contains("[490]"), "the continue file cleanup ends");
@@ -98,7 +101,10 @@ namespace Tests
                 Assert.False(File.Exists(tempFile));
                 ServiceHost.WaitFor(() => host.Log.Contains("[590]"), "the log cleanup ends", 90);
                 Assert.False(File.Exists(oldLogs[0]));
-                Assert.True(File.Exists(oldLogs[1]));
+                Assert.False(File.Exists(oldLogs[1]));
+                Assert.True(File.Exists(oldLogs[2]));
+                // The library's messages (here the relay's refusal of an unknown owner) stand in the service's log.
+                Assert.Contains("[5000]", host.Log);
             }
         }
     }

@@ -71,7 +71,7 @@ namespace lorrevia.com.Bridge.Common
         }
     }
 
-    /// <summary>Writes &lt;root&gt;/&lt;system&gt;/Log/&lt;module&gt;_yyyyMMdd.log, module = the resource name or the program's name.</summary>
+    /// <summary>Writes every message, whatever its resource, to &lt;root&gt;/&lt;system&gt;/Log/&lt;ModuleName&gt;_yyyyMMdd.log.</summary>
     public class BRGLogWriter
     {
         private static readonly object s_Lock = new object();
@@ -126,8 +126,7 @@ namespace lorrevia.com.Bridge.Common
 
         public void WriteLog(string inLevel, string inSubModule, string inSubModule2, ResourceBase inResource, string inText)
         {
-            string module = (inResource != null) ? inResource.ResourceName : ModuleName;
-            string path = Path.Combine(BRGEnvironments.GetSystemFolder(SystemCD, "Log").FullName, module + "_" + DateTime.Now.ToString("yyyyMMdd") + ".log");
+            string path = Path.Combine(BRGEnvironments.GetSystemFolder(SystemCD, "Log").FullName, ModuleName + "_" + DateTime.Now.ToString("yyyyMMdd") + ".log");
             string line = string.Format("{0:yyyy/MM/dd HH:mm:ss.fff}\t{1}\t{2}\t{3}\t{4}", DateTime.Now, inLevel, inSubModule, inSubModule2, inText);
             lock (s_Lock)
             {
