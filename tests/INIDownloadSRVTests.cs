@@ -55,7 +55,14 @@ namespace Tests
 
             string[] files = Directory.GetFiles(DTSEnvironments.Instance.INIFolderInfo.FullName, "*_INIOWNER_" + c_DatasetID + ".ini");
             Assert.Equal(2, files.Length);
+            // Removed, then added back before the save: it keeps its files and settings.
             reloaded.RemoveINIDownloadSRV_Setting_Dataset(back);
+            INIDownloadSRV_Setting_Dataset addedBack = new INIDownloadSRV_Setting_Dataset("INIOWNER", c_DatasetID);
+            reloaded.AddINIDownloadSRV_Setting_Dataset(addedBack);
+            reloaded.Save();
+            Assert.All(files, f => Assert.True(File.Exists(f)));
+            Assert.Equal("/data/out", NewINIDownloadSRV().INIDownloadSRV_Setting_Datasets.Single(d => d.DatasetID == c_DatasetID).OutputFolderPath);
+            reloaded.RemoveINIDownloadSRV_Setting_Dataset(addedBack);
             reloaded.Save();
             Assert.All(files, f => Assert.False(File.Exists(f)));
             Assert.Equal(datasetCount, NewINIDownloadSRV().INIDownloadSRV_Setting_Datasets.Length);

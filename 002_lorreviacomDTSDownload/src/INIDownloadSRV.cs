@@ -437,8 +437,11 @@ namespace lorrevia.com.DTS.Download {
 			m_INIFile.Save("DTS");
 			//削除対象設定ファイル毎に
 			foreach (INIDownloadSRV_Setting_Dataset iniSetting in m_RemovedINIDownloadSRV_Setting_DatasetList) {
-				//ダウンロードサーバ定義情報を削除
-				iniSetting.Remove();
+				//再追加されて一覧にあるデータセットは同じファイルを使うので削除しない
+				if (!INIDownloadSRV_Setting_Datasets.Any(listed => listed.DatasetInfo == iniSetting.DatasetInfo)) {
+					//ダウンロードサーバ定義情報を削除
+					iniSetting.Remove();
+				}
 			}
 			//削除対象ファイルリスト初期化
 			m_RemovedINIDownloadSRV_Setting_DatasetList = new List<INIDownloadSRV_Setting_Dataset>();

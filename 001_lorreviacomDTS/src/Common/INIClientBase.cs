@@ -91,7 +91,7 @@ namespace lorrevia.com.DTS.Common
             MaximumRunCount = INIFile["MaximumRunCount"].GetIntSingleValue(2);
             DefaultHttpTimeoutSeconds = INIFile["DefaultHttpTimeoutSeconds"].GetIntSingleValue(120);
             Default_DataCacheLengthMB = INIFile["Default_DataCacheLengthMB"].GetIntSingleValue(64);
-            Default_NetworkBandwidthMbps = INIFile["Default_NetworkBandwidthMbps"].GetIntSingleValue(100);
+            Default_NetworkBandwidthMbps = INIFile["Default_NetworkBandwidthMbps"].GetIntSingleValue(128);
             Default_WorkerThreadCount = INIFile["Default_WorkerThreadCount"].GetIntSingleValue(4);
             AcceptCancelComments = INIFile["AcceptCancelComments"].GetStringSingleValue("Cancel accepted");
             Remove_DTSFileIntervalMinutes = INIFile["Remove_DTSFileIntervalMinutes"].GetIntSingleValue(60);
