@@ -17,8 +17,8 @@ namespace Tests
     {
         private readonly INIRelayENV m_Relay;
         private readonly string m_OutputFolder;
-        // 8 Mbps shared by 2 workers gives 512 KiB requests, so each 1 MiB piece is fetched in fragments.
-        private readonly SpecifiedInfo m_SpecifiedInfo = new SpecifiedInfo(8, 2, null, null, false, 30);
+        // 8 Mbps shared by 3 workers gives 349,525-byte requests, so each 1 MiB piece is fetched in fragments.
+        private readonly SpecifiedInfo m_SpecifiedInfo = new SpecifiedInfo(8, 3, null, null, false, 30);
         private readonly CommandInfo m_CommandInfo = new CommandInfo(false, string.Empty, string.Empty, string.Empty, false, Encoding.UTF8, Encoding.UTF8, "0");
 
         public DownloadControlTests()
@@ -69,7 +69,8 @@ namespace Tests
         [InlineData(RelayStandInHost.ServerDatasetID)]
         public void ExecStartDownloadsEveryPieceToTheOutputPath(string inDatasetID)
         {
-            byte[] content = RelayStandInHost.RandomBytes(2 * 1024 * 1024 + 12345);
+            // The last piece, 2 × 349,525 − 1 bytes, takes a third fragment once padded for the cipher.
+            byte[] content = RelayStandInHost.RandomBytes(2 * 1024 * 1024 + 699049);
             JsonUpload upload = GetUpload(RelayStandInHost.AddUpload(inDatasetID, "data" + inDatasetID.Last() + ".bin", content, true, DateTime.UtcNow.AddMinutes(-1)));
             UTCDateTime now = new UTCDateTime(new DateTime(2026, 12, 13, 1, 2, 3, DateTimeKind.Utc));
             string outputPath = DTSDownloadFunc.GetDownloadFilePath(now, m_OutputFolder, "%YYYYMMDD%_%UPLOADFILENAME%", upload.FileName);

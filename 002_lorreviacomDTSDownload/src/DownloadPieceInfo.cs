@@ -85,12 +85,10 @@ namespace lorrevia.com.DTS.Download {
 		public DownloadPieceInfo(Common.KeyRec inKeyRec, int inFragmentLength) {
 			KeyRec = inKeyRec;
 			FragmentLength = inFragmentLength;
-			// Example: PieceLength 10000 with fragment length 4096 gives 2 whole fragments; the
+			// Example: SavePieceLength 10000 with fragment length 4096 gives 2 whole fragments; the
 			// check below then adds one for the 1808-byte remainder. FragmentLength must not be
 			// zero.
-			FragmentCount = (int)(KeyRec.PieceLength / FragmentLength);
-			// This compares against SavePieceLength while the division above uses PieceLength, so
-			// the rounding up depends on both lengths.
+			FragmentCount = (int)(KeyRec.SavePieceLength / FragmentLength);
 			if (FragmentLength * FragmentCount != KeyRec.SavePieceLength) {
 				FragmentCount++;
 			}

@@ -42,9 +42,9 @@ namespace lorrevia.com.DTS.Download {
 			} else {
 				//指定の場合
 				pieceLength = (int)SpecifiedInfo.PieceLengthMB;
-				// Converts MB to bytes in int: 2048 MB or more overflows before the caps below
-				// apply.
-				pieceLength = pieceLength * 1024 * 1024;
+				// Converts MB to bytes in long: 2048 MB or more, past int, is then cut to the upload
+				// piece size below.
+				pieceLength = (int)Math.Min((long)pieceLength * 1024 * 1024, int.MaxValue);
 				//指定ピース長がダウンロードの対象データサイズを超える場合は対象データサイズ
 				if(pieceLength > UploadPieceLength) {
 					// A specified size never exceeds the upload piece size, for example 8 MB

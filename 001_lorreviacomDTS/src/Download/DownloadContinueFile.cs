@@ -59,7 +59,7 @@ namespace lorrevia.com.DTS.Download
         /// </summary>
         public long WriteLength
         {
-            get { return m_WriteLength; }
+            get { return System.Threading.Interlocked.Read(ref m_WriteLength); }
         }
 
         /// <summary>

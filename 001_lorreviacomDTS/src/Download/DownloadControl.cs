@@ -233,10 +233,10 @@ namespace lorrevia.com.DTS.Download
             {
                 if (Running)
                 {
+                    this.SetAbort(ex.Message);
                     WriteErrorExceptionMessage(nameof(Exec_Restart), string.Empty, ex);
                     this.SaveContinueFile();
                     this.UCSAPIControl.CallAPI_RetryControl(this.API_Abort);
-                    this.SetAbort(ex.Message);
                 }
                 else
                 {

@@ -122,7 +122,7 @@ namespace lorrevia.com.DTS.Download
             FragmentLength = inFragmentLength;
             // This rounds up. Example: when both lengths are 10 and FragmentLength is 4, 10 / 4 =
             // 2, and 4 × 2 = 8 ≠ 10, so the count becomes 3.
-            FragmentCount = KeyRec.PieceLength / FragmentLength;
+            FragmentCount = KeyRec.SavePieceLength / FragmentLength;
             if ((FragmentLength * FragmentCount) != KeyRec.SavePieceLength)
             {
                 FragmentCount += 1;

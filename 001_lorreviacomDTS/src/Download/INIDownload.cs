@@ -178,9 +178,9 @@ namespace lorrevia.com.DTS.Download
         /// </summary>
         protected override void ClearUpdate()
         {
-            // The pipeline retry count flag is left as it is here.
             m_UpdatedWriteIntervalMilliseconds = false;
             m_UpdatedPipelineIntervalMilliseconds = false;
+            m_UpdatedPipelineMaximumRetryCount = false;
 
             base.ClearUpdate();
         }

@@ -220,8 +220,8 @@ namespace lorrevia.com.DTS.Download {
 
         /// <summary>
         /// Built lazily from DatasetInfos, with one dataset object per entry, sorted by
-        /// INIDownloadSRV_Setting_Dataset.Compare. doLoad replaces DatasetInfos but never clears
-        /// this cache, so after a Refresh the cached objects keep coming from the earlier list.
+        /// INIDownloadSRV_Setting_Dataset.Compare. doLoad replaces DatasetInfos and clears this
+        /// cache, so after a Refresh the objects are built again from the new list.
         /// </summary>
         public INIDownloadSRV_Setting_Dataset[] INIDownloadSRV_Setting_Datasets {
                    get {
@@ -297,6 +297,7 @@ namespace lorrevia.com.DTS.Download {
             List<String> tmp = new List<string>(m_INIFile[c_DatasetInfos].Params);
             tmp.Sort(String.Compare);
             m_DatasetInfos = tmp.ToArray();
+            m_INIDownloadSRV_Setting_Datasets = null;
             m_RemovedINIDownloadSRV_Setting_DatasetList = new List<INIDownloadSRV_Setting_Dataset>();
             doClearUpdate();
 

@@ -51,9 +51,12 @@ namespace lorrevia.com.DTS.Download
 		{
 			get
 			{
-				// Returns a copy, so callers can enumerate it while other calls add or remove
-				// instances.
-				return m_SavedInstanceList.ToArray();
+				// Returns a copy, taken under the lock, so callers can enumerate it while other
+				// calls add or remove instances.
+				lock(m_INIFile)
+				{
+					return m_SavedInstanceList.ToArray();
+				}
 			}
 		}
 

@@ -42,8 +42,8 @@ namespace lorrevia.com.DTS.Download {
 				lPieceLength = UploadPieceLength;
 			} else{
 				lPieceLength =   SpecifiedInfo.PieceLengthMB.Value;
-				// Holds values up to 2047 MB; 2048 MB or more overflows int.
-				lPieceLength *= 1024 * 1024;
+				// Multiplied in long; 2048 MB or more, past int, is then cut to the upload piece size.
+				lPieceLength = (int)System.Math.Min((long)lPieceLength * 1024 * 1024, int.MaxValue);
 				if(lPieceLength > UploadPieceLength){
 					lPieceLength = UploadPieceLength;
 				}
