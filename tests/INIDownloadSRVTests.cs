@@ -52,6 +52,12 @@ namespace Tests
             SavedInstance saved = back.INIDownloadSRV_Status_Dataset.SavedInstances.Single();
             Assert.Equal(RunModeCode.Restart, saved.RunMode);
             Assert.Equal("UPLOAD2", saved.UploadID);
+            back.HttpTimeoutSeconds += 1;
+            Assert.True(reloaded.Updated);
+            reloaded.Save();
+            back.CommandCheckStandardErrorOutput = !back.CommandCheckStandardErrorOutput;
+            Assert.True(back.Updated);
+            reloaded.Save();
 
             string[] files = Directory.GetFiles(DTSEnvironments.Instance.INIFolderInfo.FullName, "*_INIOWNER_" + c_DatasetID + ".ini");
             Assert.Equal(2, files.Length);
@@ -66,6 +72,9 @@ namespace Tests
             reloaded.Save();
             Assert.All(files, f => Assert.False(File.Exists(f)));
             Assert.Equal(datasetCount, NewINIDownloadSRV().INIDownloadSRV_Setting_Datasets.Length);
+            // The first instance still lists the dataset until it reads the changed file again.
+            Assert.True(ini.Refresh());
+            Assert.Equal(datasetCount, ini.INIDownloadSRV_Setting_Datasets.Length);
         }
     }
 }

@@ -26,10 +26,9 @@ namespace lorrevia.com.DTS.Download {
 		private Int64 m_WriteLength;
 		/// <summary>書き出しバイト数</summary>
 		public Int64 WriteLength {
-			// Returns the plain field without Interlocked.Read, so readers on other threads may
-			// see a slightly stale count.
+			// Interlocked.Read keeps the 64-bit count whole while download threads add to it.
 			get {
-				return m_WriteLength;
+				return System.Threading.Interlocked.Read(ref m_WriteLength);
 			}
 		}
 		/// <summary>書き出しバイト数</summary>

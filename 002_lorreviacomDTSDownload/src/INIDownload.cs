@@ -121,6 +121,8 @@ namespace lorrevia.com.DTS.Download {
 			m_UpdatedWriteIntervalMilliseconds = false;
 			//パイプライン間隔ミリ秒
 			m_UpdatedPipelineIntervalMilliseconds = false;
+			//パイプライン最大リトライ回数
+			m_UpdatedPipelineMaximumRetryCount = false;
 			//基底の更新フラグクリアメソッド
 			base.ClearUpdate();
 		}

@@ -340,6 +340,8 @@ namespace lorrevia.com.DTS.Download {
 			iniSettingList.Sort(String.Compare);
 			//使用ダウンロード情報設定リストをメンバ変数に保存
 			m_DatasetInfos = iniSettingList.ToArray();
+			//ダウンロードサーバ定義情報データセット情報配列は再読込したデータセットキーリストから再生成
+			m_INIDownloadSRV_Setting_Datasets = null;
 			//実行中インスタンス処理用削除済みデータセット一覧初期化
 			m_RemovedINIDownloadSRV_Setting_DatasetList = new List<INIDownloadSRV_Setting_Dataset>();
 			//更新フラグクリアメソッド

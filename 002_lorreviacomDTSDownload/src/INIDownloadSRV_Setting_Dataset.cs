@@ -259,11 +259,13 @@ namespace lorrevia.com.DTS.Download
                 if (m_UpdatedCommandReturnCodes) { return true; }
                 if (m_UpdatedCommandRedirectEncoding_StandardOutput) { return true; }
                 if (m_UpdatedCommandRedirectEncoding_StandardError) { return true; }
+                if (m_UpdatedCommandCheckStandardErrorOutput) { return true; }
                 if (m_UpdatedNetworkBandwidthMbps) { return true; }
                 if (m_UpdatedPieceSizeMB) { return true; }
                 if (m_UpdatedWorkerThreadCount) { return true; }
                 if (m_UpdatedCacheMemorySizeMB) { return true; }
                 if (m_UpdatedTransferAcceleration) { return true; }
+                if (m_UpdatedHttpTimeoutSeconds) { return true; }
                 return false;
             }
         }

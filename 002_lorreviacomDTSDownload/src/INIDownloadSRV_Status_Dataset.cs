@@ -43,7 +43,7 @@ namespace lorrevia.com.DTS.Download
       }
     }
 
-    public SavedInstance[] SavedInstances { get { return m_SavedInstanceList.ToArray(); } }
+    public SavedInstance[] SavedInstances { get { lock (m_INIFile) { return m_SavedInstanceList.ToArray(); } } }
 
     public void AddInstance(RunModeCode inRunMode, string inUploadID)
     {
