@@ -8,8 +8,9 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// One service under mono-service with a pipeline dataset whose command fails, a server-side-encoded
-    /// dataset whose command writes to stderr, a disabled dataset, and two saved instances the relay refuses.
+    /// One service under mono-service with a pipeline dataset whose command fails and writes to stderr, a
+    /// server-side-encoded dataset whose command writes to stderr, a disabled dataset, and two saved instances
+    /// the relay refuses.
     /// </summary>
     public class ServiceJobsFixture : IDisposable
     {
@@ -26,7 +27,8 @@ namespace Tests
                 "DatasetInfos=" + owner + "," + RelayStandInHost.PipelineDatasetID, "DatasetInfos=" + owner + "," + RelayStandInHost.ServerDatasetID,
                 "DatasetInfos=" + owner + "," + RelayStandInHost.ClosedDatasetID);
             Host.WriteINI(string.Format(INIDownloadSRV_Setting_Dataset.c_FileName, owner, RelayStandInHost.PipelineDatasetID), "DatasetCD=DS04",
-                "OutputFolderPath=" + Output, "OutputFileName=%UPLOADFILENAME%", "CommandEnable=True", "CommandPath=/bin/false", "CommandReturnCodes=0");
+                "OutputFolderPath=" + Output, "OutputFileName=%UPLOADFILENAME%", "CommandEnable=True", "CommandPath=/bin/ls",
+                "CommandArguments=" + ConvertMethod.String2Base64_UTF8("/nonexistent-dts-path"), "CommandReturnCodes=0", "CommandCheckStandardErrorOutput=True");
             Host.WriteINI(string.Format(INIDownloadSRV_Setting_Dataset.c_FileName, owner, RelayStandInHost.ServerDatasetID), "DatasetCD=DS02",
                 "OutputFolderPath=" + Output, "OutputFileName=%UPLOADFILENAME%", "CommandEnable=True", "CommandPath=/bin/ls",
                 "CommandArguments=" + ConvertMethod.String2Base64_UTF8("/nonexistent-dts-path"), "CommandReturnCodes=", "CommandCheckStandardErrorOutput=True");
@@ -67,7 +69,7 @@ namespace Tests
         [Fact]
         public void CommandFailuresAreLoggedByExitCodeAndByStandardError()
         {
-            Assert.Contains("[302] 1", m_Run.Host.Log);
+            Assert.Contains("[302] 2", m_Run.Host.Log);
             Assert.Contains("[303] 2", m_Run.Host.Log);
             Assert.DoesNotContain("[301]", m_Run.Host.Log);
         }

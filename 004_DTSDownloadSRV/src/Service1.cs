@@ -400,8 +400,9 @@ namespace DTSDownloadSRV
         // コマンド戻り値のチェック
         private CallResult doCheckReturnCode(CommandInfo inCommandInfo, ProcessRedirect inProcessRedirect)
         {
-            // 標準エラー出力の内容でチェックする.
-            if (inCommandInfo.CheckStandardErrorOutput && !string.IsNullOrEmpty(inProcessRedirect.StandardErrorMessage))
+            // 標準エラー出力の内容でチェックする(終了コードが許可されている場合).
+            if (inCommandInfo.CheckStandardErrorOutput && !string.IsNullOrEmpty(inProcessRedirect.StandardErrorMessage)
+                && (inCommandInfo.AcceptReturnCDs.Length == 0 || inCommandInfo.AcceptReturnCDs.Contains(inProcessRedirect.ExitCode)))
             {
                 return CallResult.ErrorOutput;
             }
