@@ -1,497 +1,772 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.ServiceProcess;
 using System.Text;
 using System.Threading;
-
 using lorrevia.com.Bridge.Common;
 using lorrevia.com.DTS.Common;
 using lorrevia.com.DTS.Download;
 using lorrevia.com.DTS.Json;
+using lorrevia.com.UCS.Json;
+using lorrevia.com.UCS.Relay.Common;
 using lorrevia.com.UCS.Rest;
-using System.Net;
 
 namespace DTSDownloadSRV
 {
-    public class QueueInstance : NTServiceQueueInstance
+    public class Service1 : NTServiceQueueBase
     {
-        /// <summary>
-        /// Owner and dataset settings are fixed at construction; JsonUpload alone has a public
-        /// setter, because the check fills it in later.
-        /// </summary>
-        public Service1 Service1 { get; private set; }
-        public RunModeCode RunMode { get; private set; }
-        public string OwnerID { get; private set; }
-        public string OwnerCD { get; private set; }
-        public INIDownloadSRV_Setting_Dataset INIDownloadSRV_Setting_Dataset { get; private set; }
-        public string UploadID { get; private set; }
-        public JsonUpload JsonUpload { get; set; }
-        public JsonDownload JsonDownload { get; private set; }
-        public UTCDateTime CreateTime { get; private set; }
+        #region 属性
+        public INIDownloadSRV INIDownloadSRV { get; private set; }
 
+        public INIRelayENV INIRelayENV { get; private set; }
+
+        public List<QueueInstance> RestartInstanceList { get; private set; }
+        #endregion
+
+        #region コンストラクタ
         /// <summary>
-        /// Used for normal queue work: owner values come from the dataset settings, and
-        /// JsonDownload stays null until a download starts.
+        /// コンストラクタ
         /// </summary>
-        public QueueInstance(Service1 inService1, RunModeCode inRunMode, INIDownloadSRV_Setting_Dataset inINIDownloadSRV_Setting_Dataset, string inUploadID)
+        public Service1()
         {
-            Service1 = inService1;
-            RunMode = inRunMode;
-            INIDownloadSRV_Setting_Dataset = inINIDownloadSRV_Setting_Dataset;
-            OwnerID = INIDownloadSRV_Setting_Dataset.OwnerID;
-            OwnerCD = INIDownloadSRV_Setting_Dataset.OwnerCD;
-            UploadID = inUploadID;
-            JsonUpload = null;
-            JsonDownload = null;
-            CreateTime = UTCDateTime.NowDateTime;
+            InitializeComponent();
         }
 
         /// <summary>
-        /// Used to resume an interrupted download: there are no dataset settings, so
-        /// INIDownloadSRV_Setting_Dataset is null and the upload ID comes from the saved download.
+        /// コンストラクタ
         /// </summary>
-        public QueueInstance(Service1 inService1, string inOwnerID, string inOwnerCD, JsonDownload inJsonDownload)
+        /// <param name="inSystemCD"></param>
+        /// <param name="inResourceBase"></param>
+        public Service1(string inSystemCD, ResourceBase inResourceBase)
+            : base(inSystemCD, inResourceBase)
         {
-            Service1 = inService1;
-            RunMode = RunModeCode.Restart;
-            OwnerID = inOwnerID;
-            OwnerCD = inOwnerCD;
-            INIDownloadSRV_Setting_Dataset = null;
-            JsonUpload = null;
-            JsonDownload = inJsonDownload;
-            UploadID = JsonDownload.UploadID;
-            CreateTime = UTCDateTime.NowDateTime;
-        }
+            InitializeComponent();
+            this.INIDownloadSRV = INIDownloadSRV.INIInstance;
+            this.INIRelayENV = INIRelayENV.GetInstance();
+            this.RestartInstanceList = new List<QueueInstance>();
 
-        public void WriteInformationMessage(int inMessageCD, params string[] inMessageValues)
-        {
-            Service1.WriteInformationMessage(doGetThredID(), OwnerCD, inMessageCD, inMessageValues);
-        }
+            //DTSファイル削除(起動時のみ、かつ、早すぎるタイミングで呼び出すと下位DLLで初期化されていないので抑止)
+            UTCDateTime tempNow = UTCDateTime.NowDateTime;
+            // The file-cleanup time is set to now, so cleanup runs on the first monitor tick, not
+            // here in the constructor; at this point lower layers may not be initialised yet.
+            this.m_NextDTSFileRemoveTime = tempNow;
 
-        public void WriteWarningMessage(int inMessageCD, params string[] inMessageValues)
-        {
-            Service1.WriteWarningMessage(doGetThredID(), OwnerCD, inMessageCD, inMessageValues);
+            // Log cleanup is held back 30 seconds after start-up.
+            this.m_NextLogFileRemoveTime = new UTCDateTime(tempNow.DateTime.AddSeconds(30));
         }
+        #endregion
 
-        public void WriteErrorMessage(int inMessageCD, params string[] inMessageValues)
+        #region SQW:InitializeEvent
+        /// <summary>
+        /// 初期化時の処理
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        public override void InitializeEvent(object sender, NTServiceEventArgs e)
         {
-            Service1.WriteErrorMessage(doGetThredID(), OwnerCD, inMessageCD, inMessageValues);
+            try
+            {
+                //初期化処理
+                if (InitialProcess() == false)
+                {
+                    // Cancel stops start-up when there is no relay FQDN.
+                    e.Cancel = true;
+                    return;
+                }
+
+                //サービスの起動時間
+                if (this.CheckStartArguments(BRGEnvironments_Service.Argument_QuickStart) == true)
+                {
+                    this.ServiceStartWaitSeconds = this.INIDownloadSRV.ServiceStartWaitSeconds_Quick;
+                }
+                else
+                {
+                    this.ServiceStartWaitSeconds = this.INIDownloadSRV.ServiceStartWaitSeconds_Boot;
+                }
+
+                //Queueワーカー制御
+                this.WorkerThreadCount = this.INIDownloadSRV.WorkerThreadCount;
+                this.WorkerThreadIntervalMilliseconds = this.INIDownloadSRV.WorkerThreadIntervalMilliSeconds;
+                this.CheckEnqueueIntervalMilliseconds = this.INIDownloadSRV.CheckEnqueueIntervalMilliSeconds;
+            }
+            catch (Exception exp)
+            {
+                WriteExceptionMessage(exp);
+                e.Cancel = true;
+            }
         }
 
         /// <summary>
-        /// Prefixed onto every log line so that messages from workers running side by side can be
-        /// told apart.
+        /// 初期処理
         /// </summary>
-        private string doGetThredID()
+        /// <returns></returns>
+        bool InitialProcess()
         {
-            return "ThreadID:" + System.Threading.Thread.CurrentThread.ManagedThreadId.ToString();
-        }
-
-        /// <summary>
-        /// Lines are only added for the values that are set, so the same text works for both normal
-        /// and restart instances.
-        /// </summary>
-        public string GetInstanceInfo()
-        {
-            StringBuilder builder = new StringBuilder();
-
-            builder.Append("RunMode:" + RunMode.ToString() + Environment.NewLine);
-
-            if (INIDownloadSRV_Setting_Dataset != null)
+            //UCS DBを使用しない場合の判定
+            if (this.INIRelayENV.FQDN.Length == 0)
             {
-                builder.Append("DatasetCD:" + INIDownloadSRV_Setting_Dataset.DatasetCD + Environment.NewLine);
-                builder.Append("DatasetType:" + INIDownloadSRV_Setting_Dataset.DatasetType.ToString() + Environment.NewLine);
-            }
-            if (UploadID != null)
-            {
-                builder.Append("UploadID:" + UploadID + Environment.NewLine);
-            }
-            if (JsonDownload != null)
-            {
-                builder.Append("DownloadID:" + JsonDownload.DownloadID + Environment.NewLine);
-            }
-
-            return builder.ToString();
-        }
-
-        public static int Compare(QueueInstance inX, QueueInstance inY)
-        {
-            // RunMode比較
-            int runModeCompare = inY.RunMode - inX.RunMode;
-            if(runModeCompare != 0)
-            {
-                return runModeCompare;
-            }
-
-            // 処理時間比較
-            if (inX.RunMode == RunModeCode.Upload)
-            {
-                return DateTime.Compare(inX.JsonUpload.UploadEndTime_UTCDateTime.DateTime, inY.JsonUpload.UploadEndTime_UTCDateTime.DateTime);
-            }
-            else
-            {
-                return DateTime.Compare(inX.CreateTime.DateTime, inY.CreateTime.DateTime);
-            }
-        }
-    }
-
-    public class QueueWorker : NTServiceQueueWorker
-    {
-        /// <summary>
-        /// The value is never used as a number; only the three outcomes are told apart, each to a
-        /// different log message code.
-        /// </summary>
-        private enum CallResult
-        {
-            OK = 0,                         // 成功
-            ErrorOutput = 1,                // 終了コードはOKだがエラー出力していた場合
-            ErrorReturnCD = 2,              // 終了コードが成功コード以外だった場合
-        }
-
-        private UCSAPIControl m_UCSAPIControl;
-        private UTCDateTime m_Now;
-        private QueueInstance m_QueueInstance;
-
-        public QueueWorker(Service1 inService1) : base(inService1)
-        {
-            // リレーサーバAPI実行共通クラス
-            m_UCSAPIControl = new UCSAPIControl(inService1.INIRelayENV, false);
-        }
-
-        public override void ExecQueue(NTServiceQueueInstance inNTServiceQueueInstance)
-        {
-            // Taken once per queue item so the file path and command values built from it all use
-            // the same time.
-            m_Now = UTCDateTime.NowDateTime;
-            m_QueueInstance = (QueueInstance)inNTServiceQueueInstance;
-
-            // 再起動処理
-            if (m_QueueInstance.RunMode == RunModeCode.Restart)
-            {
-                try
-                {
-                    // 再起動可能行為かチェック
-                    if (doCheckInstance() == true)
-                    {
-                        doWorkerThread_Restart();
-                    }
-                }
-                catch (Exception er)
-                {
-                    // エラーは無視して即座にタスクから外す
-                    m_QueueInstance.WriteErrorMessage(999, m_QueueInstance.GetInstanceInfo(), UserException.GetExceptionMessage(er));
-                }
-                finally
-                {
-                    // The remove runs in finally so a restart entry always leaves the shared list,
-                    // whether the check refused it, the restart failed or it worked; the lock
-                    // matters because other threads use the same list.
-                    lock (m_QueueInstance.Service1.RestartInstanceList)
-                    {
-                        m_QueueInstance.Service1.RestartInstanceList.Remove(m_QueueInstance);
-                    }
-                }
-            }
-
-            // 通常処理
-            else
-            {
-                try
-                {
-                    // ダウンロード可能行為かチェック
-                    if (doCheckInstance() == true)
-                    {
-                        doWorkerThread_Download();
-                    }
-
-                    // ダウンロードできなかったアップロードをステータスから削除
-                    // ※doWorkerThread_Download()内で例外発生時のみダウンロード継続する必要があるため、
-                    //   RemoveInstance()はfinallyブロックから移動
-                    m_QueueInstance.INIDownloadSRV_Setting_Dataset.INIDownloadSRV_Status_Dataset.RemoveInstance(m_QueueInstance.UploadID);
-                }
-                catch (Exception er)
-                {
-                    m_QueueInstance.WriteErrorMessage(999, m_QueueInstance.GetInstanceInfo(), UserException.GetExceptionMessage(er));
-                    m_QueueInstance.WriteErrorMessage(130, m_QueueInstance.GetInstanceInfo());
-                }
-            }
-        }
-
-        // ダウンロード行為が可能かチェック
-        private bool doCheckInstance()
-        {
-            // アップロード情報
-            UCSResultInfo resultInfo = m_UCSAPIControl.CallAPI_RetryControl(doGetJsonUploadFromID);
-            if (resultInfo.HttpStatus != HttpStatusCode.OK)
-            {
-                // APIが存在しなかった場合（またはFDPアップロードが存在しない場合）
-                if (resultInfo.HttpStatus == HttpStatusCode.BadRequest)
-                {
-                    if (resultInfo.BadRequest_ErrorCD == DownloadSRVResult.NE_NO_UPLOAD)
-                    {
-                        // FDPのアップロードが存在していない場合はキャンセルしたとみなす
-                        m_QueueInstance.WriteWarningMessage(112, m_QueueInstance.GetInstanceInfo());
-                        return false;
-                    }
-                }
-
-                // Any failure other than the "no upload" bad request is thrown to ExecQueue, which
-                // logs it; a normal download then stays in the status set.
-                throw resultInfo.BRGRestException;
-            }
-
-            // アップロード情報をキューにセット
-            m_QueueInstance.JsonUpload = JsonUpload.GetObject(resultInfo.Content);
-
-            // ダウンロード不可行為の確認
-            if(m_QueueInstance.JsonUpload.AllowDownload == false)
-            {
-                m_QueueInstance.WriteWarningMessage(111, m_QueueInstance.GetInstanceInfo());
+                this.WriteErrorMessage(900);
                 return false;
             }
 
-            // リスタート処理以外の場合はDL中ファイルのチェックを行う
-            if (m_QueueInstance.RunMode != RunModeCode.Restart)
-            {
-                resultInfo = m_UCSAPIControl.CallAPI_RetryControl(doGetJsonDownloadFromID);
-                if (resultInfo.HttpStatus != HttpStatusCode.OK)
-                {
-                    throw resultInfo.BRGRestException;
-                }
-
-                JsonDownloads inJsonDownloads = JsonDownloads.GetObject(resultInfo.Content);
-                foreach (JsonDownload element in inJsonDownloads.Downloads)
-                {
-                    // One download of this upload for this host that is already run by the
-                    // download agent is enough to refuse, so the same upload is never fetched
-                    // twice at once.
-                    if (element.DownloadAgentType == DownloadAgentTypeCode.Download)
-                    {
-                        m_QueueInstance.WriteWarningMessage(110, m_QueueInstance.GetInstanceInfo());
-                        return false;
-                    }
-                }
-            }
-            
             return true;
         }
+        #endregion
 
-        // アップロード情報GETコール
-        private UCSResultInfo doGetJsonUploadFromID(UCSRestClient inUCSRestClient)
+        #region SQW:MonitorStartEvent
+        /// <summary>
+        /// サービス起動後初回処理
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        public override void MonitorStartEvent(object sender, NTServiceEventArgs e)
         {
-            // The date in the path is the API version segment and must match what the relay server
-            // accepts.
-            string APIPath = "/dtsapi/2017-12-27/Owners/{0}/Uploads/{1}";
-
-            return inUCSRestClient.Get(string.Format(APIPath, m_QueueInstance.OwnerID, m_QueueInstance.UploadID));
-        }
-
-        // ダウンロード情報GETコール
-        private UCSResultInfo doGetJsonDownloadFromID(UCSRestClient inUCSRestClient)
-        {
-            string APIPath = "/dtsapi/2017-12-27/Owners/{0}/Downloads";
-
-            // パラメータ（クエリ文字）
-            Dictionary<string, string> inParam = new Dictionary<string, string>();
-            inParam.Add("UploadID", m_QueueInstance.UploadID);
-            inParam.Add("HostID", DTSEnvironments.Instance.HostID);
-
-            return inUCSRestClient.Get(string.Format(APIPath, m_QueueInstance.OwnerID), inParam);
-        }
-        // 通常処理（処理時間・優先順位を考慮したダウンロードリストの最上位を処理）
-        private void doWorkerThread_Download()
-        {
-            // ダウンロード開始ログ
-            m_QueueInstance.WriteInformationMessage(200, m_QueueInstance.GetInstanceInfo());
-
-            // ダウンロードファイルパス作成
-            string outFilePath = DTSDownloadFunc.GetDownloadFilePath(m_Now, m_QueueInstance.INIDownloadSRV_Setting_Dataset.OutputFolderPath,
-                                                                            m_QueueInstance.INIDownloadSRV_Setting_Dataset.OutputFileName,
-                                                                            m_QueueInstance.JsonUpload.FileName);
-            // コマンド情報
-            CommandInfo commandInfo = m_QueueInstance.INIDownloadSRV_Setting_Dataset.GetCommandInfo(m_Now, outFilePath, m_QueueInstance.JsonUpload.FileName);
-
-            // ダウンロード情報
-            using (DownloadControl inDC = new DownloadControl(m_QueueInstance.Service1.INIRelayENV, DownloadAgentTypeCode.Download, m_QueueInstance.OwnerID))
-            {
-                // A normal download uses the configured output path and rewrite setting, and the
-                // command is built here from the same time and path.
-                inDC.Exec_Start(m_QueueInstance.INIDownloadSRV_Setting_Dataset.SpecifiedInfo, commandInfo, m_QueueInstance.JsonUpload, outFilePath, m_QueueInstance.INIDownloadSRV_Setting_Dataset.Rewrite);
-
-                // Abort and cancel both return before the command step, so the configured command
-                // only runs after a finished download.
-                if (inDC.Abort == true)
-                {
-                    m_QueueInstance.WriteErrorMessage(291, m_QueueInstance.GetInstanceInfo(), inDC.AbortComments);
-                    return;
-                }
-                if (inDC.Cancel == true)
-                {
-                    m_QueueInstance.WriteErrorMessage(292, m_QueueInstance.GetInstanceInfo(), inDC.CancelComments);
-                    return;
-                }
-
-                // ダウンロード終了ログ
-                m_QueueInstance.WriteInformationMessage(290, m_QueueInstance.GetInstanceInfo());
-
-                // コマンド実行
-                doCommand(commandInfo);
-            }
-        }
-
-        // コマンド実行
-        private void doCommand(CommandInfo inCommandInfo)
-        {
-            // コマンドを使用しない（空欄の）場合は、処理しない。
-            if (inCommandInfo.UseCommand == false)
-            {
-                return;
-            }
-
-            // Command failures are logged and swallowed here, so a failing command never reaches
-            // ExecQueue and the upload is still removed from the status.
             try
             {
-                // コマンド開始ログ
-                m_QueueInstance.WriteInformationMessage(300, doGetCommandInfo(inCommandInfo));
-                
-                // コマンドの実行
-                using (ProcessRedirect inProcessRedirect = new ProcessRedirect(true, true))
+                //サービス起動時に起動後の監視処理を実施
+                this.MonitorEventIntervalSeconds = 15;
+
+                // Saved in-progress instances are queued again at start-up. Disabled datasets only
+                // log a warning, so what they have saved stays unqueued.
+                foreach (INIDownloadSRV_Setting_Dataset inINIDownloadSRV_Setting_Dataset in this.INIDownloadSRV.INIDownloadSRV_Setting_Datasets)
                 {
-                    inProcessRedirect.StartInfo.WorkingDirectory = inCommandInfo.GetWorkingDirectoryPath();
-                    inProcessRedirect.StartInfo.FileName = inCommandInfo.CommandPath;
-                    inProcessRedirect.StartInfo.Arguments = inCommandInfo.Arguments;
-                    inProcessRedirect.StartInfo.StandardOutputEncoding = inCommandInfo.RedirectEncoding_StandardOutput;
-                    inProcessRedirect.StartInfo.StandardErrorEncoding = inCommandInfo.RedirectEncoding_StandardError;
-
-                    inProcessRedirect.Start();
-
-                    // Exit code and output are read only after the process ends, so this call has
-                    // to come after Start.
-                    CallResult callResult = doCheckReturnCode(inCommandInfo, inProcessRedirect); ;
-
-                    // 正常終了
-                    if (callResult == CallResult.OK)
+                    if (inINIDownloadSRV_Setting_Dataset.Enable == false)
                     {
-                        m_QueueInstance.WriteInformationMessage(301, inProcessRedirect.ExitCode.ToString(), doGetCommandInfo(inCommandInfo), doGetRedirect(inProcessRedirect));
+                        StringBuilder temp_message = new StringBuilder();
+                        temp_message.Append("DatasetCD:" + inINIDownloadSRV_Setting_Dataset.DatasetCD + Environment.NewLine);
+                        this.WriteWarningMessage(905, temp_message.ToString());
+                        continue;
                     }
 
-                    // 終了コードが0以外異常終了
-                    else if (callResult == CallResult.ErrorReturnCD)
+                    foreach (SavedInstance temp_SavedInstance in inINIDownloadSRV_Setting_Dataset.INIDownloadSRV_Status_Dataset.SavedInstances)
                     {
-                        m_QueueInstance.WriteErrorMessage(302, inProcessRedirect.ExitCode.ToString(), doGetCommandInfo(inCommandInfo), doGetRedirect(inProcessRedirect));
+                        // The saved RunMode is kept, so each item resumes in the same mode it was
+                        // saved in.
+                        QueueInstance temp_QueueInstance = new QueueInstance(this, temp_SavedInstance.RunMode, inINIDownloadSRV_Setting_Dataset, temp_SavedInstance.UploadID);
+                        base.Enqueue(temp_QueueInstance);
                     }
 
-                    // 終了コードはOKだがエラー出力していた場合
+                }
+
+            }
+            catch (Exception exp)
+            {
+                WriteExceptionMessage(exp);
+                e.Cancel = true;
+            }
+        }
+        #endregion
+
+        #region SQW:GetQueueWorker
+        /// <summary>
+        /// Queueワーカーのインスタンス生成
+        /// </summary>
+        /// <returns></returns>
+        public override NTServiceQueueWorker GetQueueWorker()
+        {
+            return new QueueWorker(this);
+        }
+        #endregion
+
+        #region SQW:MonitorEvent
+        /// <summary>
+        /// 監視イベント
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        public override void MonitorEvent(object sender, NTServiceEventArgs e)
+        {
+            try
+            {
+                UTCDateTime tempNow = UTCDateTime.NowDateTime;
+
+                // A new cleanup thread starts only when the previous one has finished, so at most
+                // one file-cleanup thread runs at a time. If the thread is still running, the next
+                // time is left unchanged and cleanup is tried again on the next tick.
+                if (this.m_NextDTSFileRemoveTime.DateTime <= tempNow.DateTime && doDTSFileThreadAlive() == false)
+                {
+                    //DTSファイル削除の前回処理が終了していれば、別Threedで削除実行
+                    this.m_DTSFileThread = new Thread(new ThreadStart(doRemoveDTSFile));
+                    this.m_DTSFileThread.Start();
+
+                    // The next run is counted from this tick, not from when the cleanup ends.
+                    this.m_NextDTSFileRemoveTime = new UTCDateTime(tempNow.DateTime.AddMinutes(((INIClientBase)INIDownload.INIInstance).Remove_DTSFileIntervalMinutes));
+                }
+
+                if (this.m_NextLogFileRemoveTime.DateTime <= tempNow.DateTime)
+                {
+                    //PCMSの場合はログ削除処理を抑止
+                    if (NTService.GetNTService(BRGEnvironments_Service.UCSConditionSRV) == null && doLogFileThreadAlive() == false)
+                    {
+                        //ログファイル削除の前回処理が終了していれば、別Threedで削除実行
+                        this.m_LogFileThread = new Thread(new ThreadStart(doRemoveLogFile));
+                        this.m_LogFileThread.Start();
+                    }
+
+                    this.m_NextLogFileRemoveTime = new UTCDateTime(tempNow.DateTime.AddHours(((INIClientBase)INIDownload.INIInstance).Remove_LogFileIntervalHours));
+                }
+            }
+            catch (Exception exp)
+            {
+                WriteExceptionMessage(exp);
+            }
+        }
+
+        UTCDateTime m_NextDTSFileRemoveTime;
+        Thread m_DTSFileThread;
+        UTCDateTime m_NextLogFileRemoveTime;
+        Thread m_LogFileThread;
+        #endregion
+
+        #region SQW:RemoveFile(DTS)
+        /// <summary>
+        /// DLLコンテンツとリストイレクトファイルの削除判定
+        /// </summary>
+        /// <returns>true:Threedが実行中、false:Thread未実行または終了</returns>
+        bool doDTSFileThreadAlive()
+        {
+            if (this.m_DTSFileThread == null)
+            {
+                return false;
+            }
+            return this.m_DTSFileThread.IsAlive;
+        }
+
+        /// <summary>
+        /// ファイル削除の実処理
+        /// </summary>
+        void doRemoveDTSFile()
+        {
+            try
+            {
+                // The inner handler already logs message 499; the outer handler catches anything
+                // that escapes the inner one, so the thread never ends with an unhandled
+                // exception.
+                try
+                {
+                    this.WriteInformationMessage(400);
+
+                    //DLLコンテンツとリストイレクトファイルの削除
+                    ((INIClientBase)INIDownload.INIInstance).CleanContinueFille();
+
+                    this.WriteInformationMessage(490);
+                }
+                catch (Exception exp)
+                {
+                    this.WriteWarningMessage(499, UserException.GetExceptionMessage(exp));
+                }
+            }
+            catch (Exception exp)
+            {
+                this.WriteWarningMessage(499, UserException.GetExceptionMessage(exp));
+            }
+        }
+        #endregion
+
+        #region SQW:RemoveFile(R140側のログ)
+
+        /// <summary>
+        /// ログファイル削除判定
+        /// </summary>
+        /// <returns>true:Threedが実行中、false:Thread未実行または終了</returns>
+        bool doLogFileThreadAlive()
+        {
+            if (this.m_LogFileThread == null)
+            {
+                return false;
+            }
+
+            return this.m_LogFileThread.IsAlive;
+        }
+
+        /// <summary>
+        /// ログファイル削除の実処理
+        /// </summary>
+        void doRemoveLogFile()
+        {
+            try
+            {
+                this.WriteInformationMessage(500);
+
+                //ログファイルの削除
+                DTSClientFunc.RemoveBridgeFile(doCancelCheck, ((INIClientBase)INIDownload.INIInstance).Remove_LogFileKeepLimitDays, "DTS", "^DTSDownload.*");
+
+                this.WriteInformationMessage(590);
+            }
+            catch (Exception exp)
+            {
+                this.WriteWarningMessage(599, UserException.GetExceptionMessage(exp));
+            }
+        }
+
+        /// <summary>
+        /// サービス停止判定
+        /// </summary>
+        /// <returns></returns>
+        bool doCancelCheck()
+        {
+            return this.StopRequested;
+        }
+        #endregion
+
+        #region SQW:CheckEnqueue
+        /// <summary>
+        /// サービス起動後のグローバルメッセージ検索処理
+        /// 呼ばれないコメントは、BRGNTService,NTServiceQueueBaseの実装を参照
+        /// </summary>
+        public override void CheckEnqueue()
+        {
+            try
+            {
+                WriteDebugMessage("Start CheckEnqueue");
+
+                using (UCSAPIControl4Enqueue temp_UCSAPIControl4Enqueue = new UCSAPIControl4Enqueue(this.INIRelayENV))
+                {
+                    //再起動操作対象DownloadのQueue登録
+                    doRestart(temp_UCSAPIControl4Enqueue);
+
+                    foreach (INIDownloadSRV_Setting_Dataset temp_INIDownloadSRV_Setting_Datasets in this.INIDownloadSRV.INIDownloadSRV_Setting_Datasets)
+                    {
+                        //Datasetの無効化動作を考慮する
+                        if (temp_INIDownloadSRV_Setting_Datasets.Enable)
+                        {
+                            //通常DownloadのQueue登録
+                            doSimple(temp_UCSAPIControl4Enqueue, temp_INIDownloadSRV_Setting_Datasets);
+
+                            //再取得DownloadのQueue登録
+                            doPipeline(temp_UCSAPIControl4Enqueue, temp_INIDownloadSRV_Setting_Datasets);
+                        }
+                    }
+                }
+            }
+            catch (UCSAPIControlException exp)
+            {
+                //認証エラーの場合はサービスを停止する。
+                if (UCSAPIControl4Enqueue.CheckUnauthorized(exp.InnerException) == true)
+                {
+                    this.WriteExceptionMessage(exp.InnerException);
+                    base.StopMyService();
+                }
+            }
+            catch (Exception exp)
+            {
+                this.WriteExceptionMessage(exp);
+            }
+        }
+
+        /// <summary>
+        /// 通常処理
+        /// </summary>
+        /// <param name="inUCSAPIControl4Enqueue"></param>
+        /// <param name="inINIDownloadSRV_Setting_Dataset"></param>
+        void doSimple(UCSAPIControl4Enqueue inUCSAPIControl4Enqueue, INIDownloadSRV_Setting_Dataset inINIDownloadSRV_Setting_Dataset)
+        {
+            //Download検索
+            JsonUpload[] temp_JsonUploads = doGetUploads_Simple(inUCSAPIControl4Enqueue, inINIDownloadSRV_Setting_Dataset);
+
+            //Downloadの件数分、Queueに登録する
+            foreach (JsonUpload temp_JsonUpload in temp_JsonUploads)
+            {
+                //Queueに登録するインスタンスの生成
+                QueueInstance temp_QueueInstance = new QueueInstance(this, RunModeCode.Simple, inINIDownloadSRV_Setting_Dataset, temp_JsonUpload.UploadID);
+
+                //同じインスタンスがキューに存在しているかチェックする
+                if (inINIDownloadSRV_Setting_Dataset.INIDownloadSRV_Status_Dataset.FindSavedInstance(temp_JsonUpload.UploadID) == true)
+                {
+                    temp_QueueInstance.WriteWarningMessage(120, temp_QueueInstance.GetInstanceInfo());
+                    continue;
+                }
+                else
+                {
+                    //現インスタンスの仕掛かり状況を保存する
+                    inINIDownloadSRV_Setting_Dataset.INIDownloadSRV_Status_Dataset.AddInstance(RunModeCode.Simple, temp_JsonUpload.UploadID);
+
+                    base.Enqueue(temp_QueueInstance);
+                    temp_QueueInstance.WriteInformationMessage(100, temp_QueueInstance.GetInstanceInfo());
+                }
+            }
+
+            //今回処理した最後のDownloadのEndTimeで次回以降検索するFromTimeを更新する。
+            if (temp_JsonUploads.Length != 0)
+            {
+                // The server is asked to sort these by end time (SortOrder 300 is sent), so the
+                // last element is taken as the newest; moving the next start 1 ms past it keeps
+                // the same upload from being returned twice. Example: last end 10:00:00.500 gives
+                // a next start of 10:00:00.501. When nothing comes back the start time stays put,
+                // so the next poll asks for the same window again.
+                UTCDateTime temp_EndTime = temp_JsonUploads[temp_JsonUploads.Length - 1].UploadEndTime_UTCDateTime;
+                inINIDownloadSRV_Setting_Dataset.INIDownloadSRV_Status_Dataset.NextFromTime = new UTCDateTime(temp_EndTime.DateTime.AddMilliseconds(1));
+            }
+        }
+
+        /// <summary>
+        /// 通常処理のUpload検索
+        /// </summary>
+        /// <param name="inUCSAPIControl4Enqueue"></param>
+        /// <param name="inINIDownloadSRV_Setting_Dataset"></param>
+        /// <returns></returns>
+        JsonUpload[] doGetUploads_Simple(UCSAPIControl4Enqueue inUCSAPIControl4Enqueue, INIDownloadSRV_Setting_Dataset inINIDownloadSRV_Setting_Dataset)
+        {
+            // On the very first poll there is no saved start time. It is set to now and nothing is
+            // returned, so uploads that finished before the service first ran are never fetched.
+            if (inINIDownloadSRV_Setting_Dataset.INIDownloadSRV_Status_Dataset.NextFromTime == null)
+            {
+                inINIDownloadSRV_Setting_Dataset.INIDownloadSRV_Status_Dataset.NextFromTime = UTCDateTime.NowDateTime;
+
+                return new JsonUpload[0];
+            }
+            UTCDateTime tempFrom = inINIDownloadSRV_Setting_Dataset.INIDownloadSRV_Status_Dataset.NextFromTime;
+
+            // The upper bound trails the clock by OffsetSeconds. An upload whose end time is
+            // stamped just before this poll is then picked up by a later poll and not skipped.
+            // Example: OffsetSeconds 60 at 10:05:00 gives an upper bound of 10:04:00.
+            UTCDateTime tempTo = new UTCDateTime(UTCDateTime.NowDateTime.DateTime.AddSeconds(this.INIDownloadSRV.OffsetSeconds * -1));
+
+            Dictionary<string, string> temp_ArgumentDictionary = new Dictionary<string, string>();
+            temp_ArgumentDictionary.Add("DatasetID", inINIDownloadSRV_Setting_Dataset.DatasetID);
+            temp_ArgumentDictionary.Add("Status", 700.ToString());
+            temp_ArgumentDictionary.Add("EndTimeFrom", tempFrom.SaveDateTimeWithMillisec);
+            temp_ArgumentDictionary.Add("EndTimeTo", tempTo.SaveDateTimeWithMillisec);
+            temp_ArgumentDictionary.Add("SortOrder", "300");
+
+            return doGetUplaods(inUCSAPIControl4Enqueue, string.Format("/dtsapi/2017-12-27/Owners/{0}/Uploads", inINIDownloadSRV_Setting_Dataset.OwnerID), temp_ArgumentDictionary);
+        }
+
+        /// <summary>
+        /// Upload情報を検索する。
+        /// </summary>
+        /// <param name="inUCSAPIControl4Enqueue"></param>
+        /// <param name="inURI"></param>
+        /// <param name="inArgumentDictionary"></param>
+        /// <returns></returns>
+        JsonUpload[] doGetUplaods(UCSAPIControl4Enqueue inUCSAPIControl4Enqueue, string inURI, Dictionary<string, string> inArgumentDictionary)
+        {
+            List<JsonUpload> temp_UploadSet = new List<JsonUpload>();
+
+            //10件毎テーブルから取得
+            int temp_Skip = 0;
+            // Skip and Count are added here, so each argument dictionary can be passed in only
+            // once; a second call with the same dictionary would throw on the duplicate key.
+            inArgumentDictionary.Add("Skip", string.Empty);
+            inArgumentDictionary.Add("Count", 10.ToString());
+            UCSResultInfo temp_UCSResultInfo;
+            JsonUploads temp_JsonUploads;
+            do
+            {
+                // Pages are fetched 10 at a time: Skip takes the values 0, 10, 20 and so on, until
+                // the server reports no further page.
+                inArgumentDictionary["Skip"] = (temp_Skip * 10).ToString();
+                temp_Skip = temp_Skip + 1;
+
+                temp_UCSResultInfo = inUCSAPIControl4Enqueue.Get(inURI, inArgumentDictionary);
+
+                // A non-OK status ends paging and keeps what was gathered so far. An error on the
+                // first page therefore gives an empty array, not an exception.
+                if (temp_UCSResultInfo.HttpStatus != System.Net.HttpStatusCode.OK)
+                {
+                    //エラーが発生したら処理を終了する。
+                    break;
+                }
+
+                temp_JsonUploads = JsonUploads.GetObject(temp_UCSResultInfo.Content);
+
+                temp_UploadSet.AddRange(temp_JsonUploads.Uploads);
+
+            } while (temp_JsonUploads.hasNext);
+
+            return temp_UploadSet.ToArray();
+        }
+
+        /// <summary>
+        /// Download情報を検索する。
+        /// </summary>
+        /// <param name="inUCSAPIControl4Enqueue"></param>
+        /// <param name="inURI"></param>
+        /// <param name="inArgumentDictionary"></param>
+        /// <returns></returns>
+        JsonDownload[] doGetDownloads(UCSAPIControl4Enqueue inUCSAPIControl4Enqueue, string inURI, Dictionary<string, string> inArgumentDictionary)
+        {
+            List<JsonDownload> temp_DownloadSet = new List<JsonDownload>();
+
+            //10件毎テーブルから取得
+            int temp_Skip = 0;
+            // Same paging rule as the upload search: the caller's dictionary must not already
+            // contain Skip or Count.
+            inArgumentDictionary.Add("Skip", string.Empty);
+            inArgumentDictionary.Add("Count", 10.ToString());
+            UCSResultInfo temp_UCSResultInfo;
+            JsonDownloads temp_JsonDownloads;
+            do
+            {
+                inArgumentDictionary["Skip"] = (temp_Skip * 10).ToString();
+                temp_Skip = temp_Skip + 1;
+
+                temp_UCSResultInfo = inUCSAPIControl4Enqueue.Get(inURI, inArgumentDictionary);
+
+                if (temp_UCSResultInfo.HttpStatus != System.Net.HttpStatusCode.OK)
+                {
+                    //エラーが発生したら処理を終了する。
+                    break;
+                }
+
+                temp_JsonDownloads = JsonDownloads.GetObject(temp_UCSResultInfo.Content);
+
+                temp_DownloadSet.AddRange(temp_JsonDownloads.Downloads);
+
+            } while (temp_JsonDownloads.hasNext);
+
+            return temp_DownloadSet.ToArray();
+        }
+
+        /// <summary>
+        /// 再取得処理
+        /// </summary>
+        /// <param name="inUCSAPIControl4Enqueue"></param>
+        /// <param name="inINIDownloadSRV_Setting_Dataset"></param>
+        void doPipeline(UCSAPIControl4Enqueue inUCSAPIControl4Enqueue, INIDownloadSRV_Setting_Dataset inINIDownloadSRV_Setting_Dataset)
+        {
+            //Download検索
+            JsonUpload[] temp_JsonUploads = doGetUploads_Pipeline(inUCSAPIControl4Enqueue, inINIDownloadSRV_Setting_Dataset);
+
+            //Downloadの件数分、Queueに登録する
+            foreach (JsonUpload temp_JsonUpload in temp_JsonUploads)
+            {
+                //Queueに登録するインスタンスの生成
+                QueueInstance temp_QueueInstance = new QueueInstance(this, RunModeCode.Pipeline, inINIDownloadSRV_Setting_Dataset, temp_JsonUpload.UploadID);
+
+                //同じインスタンスがキューに存在しているかチェックする
+                if (inINIDownloadSRV_Setting_Dataset.INIDownloadSRV_Status_Dataset.FindSavedInstance(temp_JsonUpload.UploadID) == true)
+                {
+                    temp_QueueInstance.WriteWarningMessage(120, temp_QueueInstance.GetInstanceInfo());
+                    continue;
+                }
+                else
+                {
+                    //現インスタンスの仕掛かり状況を保存する
+                    inINIDownloadSRV_Setting_Dataset.INIDownloadSRV_Status_Dataset.AddInstance(RunModeCode.Pipeline, temp_JsonUpload.UploadID);
+
+                    base.Enqueue(temp_QueueInstance);
+                    temp_QueueInstance.WriteInformationMessage(100, temp_QueueInstance.GetInstanceInfo());
+                }
+
+            }
+        }
+
+        /// <summary>
+        /// 再取得用Upload検索処理
+        /// </summary>
+        /// <param name="inUCSAPIControl4Enqueue"></param>
+        /// <param name="inINIDownloadSRV_Setting_Dataset"></param>
+        /// <returns></returns>
+        JsonUpload[] doGetUploads_Pipeline(UCSAPIControl4Enqueue inUCSAPIControl4Enqueue, INIDownloadSRV_Setting_Dataset inINIDownloadSRV_Setting_Dataset)
+        {
+            // Pipeline has no time window; each poll searches the whole dataset for status 100.
+            Dictionary<string, string> temp_ArgumentDictionary = new Dictionary<string, string>();
+            temp_ArgumentDictionary.Add("DatasetID", inINIDownloadSRV_Setting_Dataset.DatasetID);
+            temp_ArgumentDictionary.Add("Status", 100.ToString());
+            temp_ArgumentDictionary.Add("SortOrder", "100");
+
+            return doGetUplaods(inUCSAPIControl4Enqueue, string.Format("/dtsapi/2017-12-27/Owners/{0}/Uploads", inINIDownloadSRV_Setting_Dataset.OwnerID), temp_ArgumentDictionary);
+        }
+
+        /// <summary>
+        /// 再起動処理
+        /// </summary>
+        /// <param name="inUCSAPIControl4Enqueue"></param>
+        void doRestart(UCSAPIControl4Enqueue inUCSAPIControl4Enqueue)
+        {
+            //オーナ検索
+            foreach (JsonOwner temp_JsonOwner in doGetJsonOwner(inUCSAPIControl4Enqueue))
+            {
+                //Download検索
+                foreach (JsonDownload temp_JsonDownload in doGetDownloads_Restart(inUCSAPIControl4Enqueue, temp_JsonOwner))
+                {
+                    //Queueに登録するインスタンスの生成
+                    QueueInstance temp_QueueInstance = new QueueInstance(this, temp_JsonOwner.OwnerID, temp_JsonOwner.OwnerCD, temp_JsonDownload);
+
+                    //同じインスタンスがキューに存在しているかチェックする
+                    if (doFindQueue_Restart(temp_QueueInstance) == true)
+                    {
+                        temp_QueueInstance.WriteWarningMessage(120, temp_QueueInstance.GetInstanceInfo());
+                        continue;
+                    }
                     else
                     {
-                        m_QueueInstance.WriteErrorMessage(303, inProcessRedirect.ExitCode.ToString(), doGetCommandInfo(inCommandInfo), doGetRedirect(inProcessRedirect));
+                        base.Enqueue(temp_QueueInstance);
+                        temp_QueueInstance.WriteInformationMessage(100, temp_QueueInstance.GetInstanceInfo());
+                        // The list is locked because it is shared with code outside this poll.
+                        lock (this.RestartInstanceList)
+                        {
+                            this.RestartInstanceList.Add(temp_QueueInstance);
+                        }
                     }
                 }
             }
-            catch (Exception er)
-            {
-                // その他異常
-                m_QueueInstance.WriteErrorMessage(309, doGetCommandInfo(inCommandInfo), UserException.GetExceptionMessage(er));
-            }
+
         }
 
-        // コマンド戻り値のチェック
-        private CallResult doCheckReturnCode(CommandInfo inCommandInfo, ProcessRedirect inProcessRedirect)
+        /// <summary>
+        /// オーナ情報を検索する。
+        /// </summary>
+        /// <param name="inUCSAPIControl4Enqueue"></param>
+        /// <returns></returns>
+        JsonOwner[] doGetJsonOwner(UCSAPIControl4Enqueue inUCSAPIControl4Enqueue)
         {
-            // 標準エラー出力の内容でチェックする(終了コードが許可されている場合).
-            if (inCommandInfo.CheckStandardErrorOutput && !string.IsNullOrEmpty(inProcessRedirect.StandardErrorMessage)
-                && (inCommandInfo.AcceptReturnCDs.Length == 0 || inCommandInfo.AcceptReturnCDs.Contains(inProcessRedirect.ExitCode)))
+            //チェック間隔を待つ
+            if (doCheckOwnerInternal() == false)
             {
-                return CallResult.ErrorOutput;
+                return m_JsonOwners;
             }
 
-            // An empty list means every exit code is accepted.
-            if (inCommandInfo.AcceptReturnCDs.Length == 0)
-            {
-                return CallResult.OK;
-            }
 
-            // Any exit code not in the list counts as failure; for example, with accepted codes 0
-            // and 1, exit code 2 gives ErrorReturnCD.
-            foreach (int acceptCode in inCommandInfo.AcceptReturnCDs)
+            List<JsonOwner> temp_OwnerSet = new List<JsonOwner>();
+
+            //10件毎テーブルから取得
+            int temp_Skip = 0;
+            Dictionary<string, string> temp_ArgumentDictionary = new Dictionary<string, string>();
+
+            temp_ArgumentDictionary.Add("Skip", string.Empty);
+            temp_ArgumentDictionary.Add("Count", 10.ToString());
+            UCSResultInfo temp_UCSResultInfo;
+            JsonOwners temp_JsonOwners;
+            do
             {
-                if (inProcessRedirect.ExitCode == acceptCode)
+                temp_ArgumentDictionary["Skip"] = (temp_Skip * 10).ToString();
+                temp_Skip = temp_Skip + 1;
+
+                temp_UCSResultInfo = inUCSAPIControl4Enqueue.Get("/api/2014-11-23/Owners", temp_ArgumentDictionary);
+
+                if (temp_UCSResultInfo.HttpStatus != System.Net.HttpStatusCode.OK)
                 {
-                    return CallResult.OK;
+                    //エラーが発生したら処理を終了する。
+                    break;
+                }
+
+                temp_JsonOwners = JsonOwners.GetObject(temp_UCSResultInfo.Content);
+
+                temp_OwnerSet.AddRange(temp_JsonOwners.Owners);
+
+            } while (temp_JsonOwners.hasNext);
+
+            m_JsonOwners = temp_OwnerSet.ToArray();
+
+            return m_JsonOwners;
+        }
+
+        /// <summary>
+        /// オーナ検索抑止確認
+        /// </summary>
+        /// <returns>true:検索してよし、false:検索を抑止せよ</returns>
+        bool doCheckOwnerInternal()
+        {
+            UTCDateTime tempNow = UTCDateTime.NowDateTime;
+
+            if (m_JsonOwners == null)
+            {
+                m_NextRefreshTime_JsonOwners = new UTCDateTime(tempNow.DateTime.AddSeconds(((INIClientBase)INIDownload.INIInstance).CheckOwnerIntervalSeconds));
+                return true;
+            }
+
+            if (m_NextRefreshTime_JsonOwners.DateTime > tempNow.DateTime)
+            {
+                return false;
+            }
+
+            // The next refresh time is moved forward from the previous due time, not from now, so
+            // refreshes keep a fixed cadence. After a long gap, refreshes come back to back until
+            // that time has caught up.
+            m_NextRefreshTime_JsonOwners = new UTCDateTime(m_NextRefreshTime_JsonOwners.DateTime.AddSeconds(((INIClientBase)INIDownload.INIInstance).CheckOwnerIntervalSeconds));
+            return true;
+        }
+        JsonOwner[] m_JsonOwners;
+        UTCDateTime m_NextRefreshTime_JsonOwners;
+
+        /// <summary>
+        /// 再起動対象Downloadを検索する。
+        /// </summary>
+        /// <param name="inUCSAPIControl4Enqueue"></param>
+        /// <param name="inJsonOwner"></param>
+        /// <returns></returns>
+        JsonDownload[] doGetDownloads_Restart(UCSAPIControl4Enqueue inUCSAPIControl4Enqueue, JsonOwner inJsonOwner)
+        {
+            Dictionary<string, string> temp_ArgumentDictionary = new Dictionary<string, string>();
+            temp_ArgumentDictionary.Add("HostID", DTSEnvironments.Instance.HostID);
+            temp_ArgumentDictionary.Add("Status", 800.ToString());
+            temp_ArgumentDictionary.Add("SortOrder", "100");
+
+            return doGetDownloads(inUCSAPIControl4Enqueue, string.Format("/dtsapi/2017-12-27/Owners/{0}/Downloads", inJsonOwner.OwnerID), temp_ArgumentDictionary);
+        }
+
+        /// <summary>
+        /// Queueに同じDownloadの登録確認
+        /// </summary>
+        /// <param name="inNewQueueInstance">Queue内のDownloadと比較するDownload情報</param>
+        /// <returns>true:Queue内に見つかった、false:見つからない</returns>
+        bool doFindQueue_Restart(QueueInstance inNewQueueInstance)
+        {
+            foreach (QueueInstance temp_QueueInstance in this.RestartInstanceList)
+            {
+                if (inNewQueueInstance.JsonDownload.DownloadID == temp_QueueInstance.JsonDownload.DownloadID)
+                {
+                    return true;
                 }
             }
 
-            return CallResult.ErrorReturnCD;
+            return false;
         }
+        #endregion
 
-        // コマンド情報
-        private string doGetCommandInfo(CommandInfo inCommandInfo)
+        #region SQW:ThreadCheckEventArgs
+        /// <summary>
+        /// スレッドチェックイベント
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        public override void ThreadCheckEvent(object sender, NTServiceThreadCheckEventArgs e)
         {
-            StringBuilder builder = new StringBuilder();
-
-            builder.Append(m_QueueInstance.GetInstanceInfo() + Environment.NewLine);
-            builder.Append("【CommandPath】" + Environment.NewLine);
-            builder.Append(inCommandInfo.CommandPath + Environment.NewLine);
-            builder.Append("【Arguments】" + Environment.NewLine);
-            builder.Append(inCommandInfo.Arguments + Environment.NewLine);
-            builder.Append("【WorkingDirectory】" + Environment.NewLine);
-            builder.Append(inCommandInfo.WorkingDirectoryPath + Environment.NewLine);
-            builder.Append("【AcceptReturnCDs】" + Environment.NewLine);
-            builder.Append(inCommandInfo.AcceptReturnCDString + Environment.NewLine);
-
-            return builder.ToString();
         }
+        #endregion
 
-        // コマンドリダイレクト
-        private string doGetRedirect(ProcessRedirect inProcessRedirect)
+        #region SQW：StopRequestEvent
+        /// <summary>
+        /// 停止要求時の処理
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        public override void StopRequestEvent(object sender, NTServiceStopRequestEventArgs e)
         {
-            StringBuilder builder = new StringBuilder();
-
-            // Empty streams are left out, so the text may be empty when the command printed
-            // nothing.
-            if (!string.IsNullOrEmpty(inProcessRedirect.StandardOutputMessage))
-            {
-                builder.Append("【Standard Output】" + Environment.NewLine);
-                builder.Append(inProcessRedirect.StandardOutputMessage + Environment.NewLine);
-            }
-            if (!string.IsNullOrEmpty(inProcessRedirect.StandardErrorMessage))
-            {
-                builder.Append("【Standard Error】" + Environment.NewLine);
-                builder.Append(inProcessRedirect.StandardErrorMessage + Environment.NewLine);
-            }
-            return builder.ToString();
         }
+        #endregion
 
-        // 指定ダウンロード処理
-        private void doWorkerThread_Restart()
+        #region SQW:Dispose
+        private IContainer components = null;
+
+        /// <summary>
+        /// Dispose側
+        /// </summary>
+        /// <param name="disposing">disposing</param>
+        protected override void Dispose(bool disposing)
         {
-            // ダウンロード開始ログ
-            m_QueueInstance.WriteInformationMessage(201, m_QueueInstance.GetInstanceInfo());
-
-            // ダウンロード情報
-            using (DownloadControl inDC = new DownloadControl(m_QueueInstance.Service1.INIRelayENV, DownloadAgentTypeCode.Download, m_QueueInstance.OwnerID))
+            if (disposing && (components != null))
             {
-                inDC.Exec_Restart(m_QueueInstance.JsonUpload, m_QueueInstance.JsonDownload);
-
-                if (inDC.Abort == true)
-                {
-                    m_QueueInstance.WriteErrorMessage(291, m_QueueInstance.GetInstanceInfo(), inDC.AbortComments);
-                    return;
-                }
-                if (inDC.Cancel == true)
-                {
-                    m_QueueInstance.WriteErrorMessage(292, m_QueueInstance.GetInstanceInfo(), inDC.CancelComments);
-                    return;
-                }
-
-                // ダウンロード終了ログ
-                m_QueueInstance.WriteInformationMessage(290, m_QueueInstance.GetInstanceInfo());
-
-                // コマンド実行
-                doCommand(inDC.DownloadContinueFile.CommandInfo);
+                components.Dispose();
             }
+            base.Dispose(disposing);
         }
+        #endregion
+
+        #region SQW:InitializeComponent
+        /// <summary>
+        /// InitializeComponent:
+        /// </summary>
+        private void InitializeComponent()
+        {
+            this.ServiceName = "DTS Download Service";
+
+        }
+        #endregion
+
     }
 }
