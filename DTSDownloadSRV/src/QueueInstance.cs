@@ -59,24 +59,24 @@ namespace DTSDownloadSRV
 
         public void WriteInformationMessage(int inMessageCD, params string[] inMessageValues)
         {
-            Service1.WriteInformationMessage(doGetThredID(), OwnerCD, inMessageCD, inMessageValues);
+            Service1.WriteInformationMessage(doGetThreadID(), OwnerCD, inMessageCD, inMessageValues);
         }
 
         public void WriteWarningMessage(int inMessageCD, params string[] inMessageValues)
         {
-            Service1.WriteWarningMessage(doGetThredID(), OwnerCD, inMessageCD, inMessageValues);
+            Service1.WriteWarningMessage(doGetThreadID(), OwnerCD, inMessageCD, inMessageValues);
         }
 
         public void WriteErrorMessage(int inMessageCD, params string[] inMessageValues)
         {
-            Service1.WriteErrorMessage(doGetThredID(), OwnerCD, inMessageCD, inMessageValues);
+            Service1.WriteErrorMessage(doGetThreadID(), OwnerCD, inMessageCD, inMessageValues);
         }
 
         /// <summary>
         /// Prefixed onto every log line so that messages from workers running side by side can be
         /// told apart.
         /// </summary>
-        private string doGetThredID()
+        private string doGetThreadID()
         {
             return "ThreadID:" + System.Threading.Thread.CurrentThread.ManagedThreadId.ToString();
         }

@@ -247,7 +247,7 @@ namespace DTSDownloadSRV
 
                     // Exit code and output are read only after the process ends, so this call has
                     // to come after Start.
-                    CallResult callResult = doCheckReturnCode(inCommandInfo, inProcessRedirect); ;
+                    CallResult callResult = doCheckReturnCode(inCommandInfo, inProcessRedirect);
 
                     // 正常終了
                     if (callResult == CallResult.OK)

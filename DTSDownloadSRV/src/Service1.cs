@@ -192,7 +192,7 @@ namespace DTSDownloadSRV
                     this.m_DTSFileThread.Start();
 
                     // The next run is counted from this tick, not from when the cleanup ends.
-                    this.m_NextDTSFileRemoveTime = new UTCDateTime(tempNow.DateTime.AddMinutes(((INIClientBase)INIDownload.INIInstance).Remove_DTSFileIntervalMinutes));
+                    this.m_NextDTSFileRemoveTime = new UTCDateTime(tempNow.DateTime.AddMinutes(INIDownload.INIInstance.Remove_DTSFileIntervalMinutes));
                 }
 
                 if (this.m_NextLogFileRemoveTime.DateTime <= tempNow.DateTime)
@@ -205,7 +205,7 @@ namespace DTSDownloadSRV
                         this.m_LogFileThread.Start();
                     }
 
-                    this.m_NextLogFileRemoveTime = new UTCDateTime(tempNow.DateTime.AddHours(((INIClientBase)INIDownload.INIInstance).Remove_LogFileIntervalHours));
+                    this.m_NextLogFileRemoveTime = new UTCDateTime(tempNow.DateTime.AddHours(INIDownload.INIInstance.Remove_LogFileIntervalHours));
                 }
             }
             catch (Exception exp)
@@ -249,7 +249,7 @@ namespace DTSDownloadSRV
                     this.WriteInformationMessage(400);
 
                     //DLLコンテンツとリストイレクトファイルの削除
-                    ((INIClientBase)INIDownload.INIInstance).CleanContinueFille();
+                    INIDownload.INIInstance.CleanContinueFile();
 
                     this.WriteInformationMessage(490);
                 }
@@ -291,7 +291,7 @@ namespace DTSDownloadSRV
                 this.WriteInformationMessage(500);
 
                 //ログファイルの削除
-                DTSClientFunc.RemoveBridgeFile(doCancelCheck, ((INIClientBase)INIDownload.INIInstance).Remove_LogFileKeepLimitDays, "DTS", "^DTSDownload.*");
+                DTSClientFunc.RemoveBridgeFile(doCancelCheck, INIDownload.INIInstance.Remove_LogFileKeepLimitDays, "DTS", "^DTSDownload.*");
 
                 this.WriteInformationMessage(590);
             }
@@ -431,7 +431,7 @@ namespace DTSDownloadSRV
             temp_ArgumentDictionary.Add("EndTimeTo", tempTo.SaveDateTimeWithMillisec);
             temp_ArgumentDictionary.Add("SortOrder", "300");
 
-            return doGetUplaods(inUCSAPIControl4Enqueue, string.Format("/dtsapi/2017-12-27/Owners/{0}/Uploads", inINIDownloadSRV_Setting_Dataset.OwnerID), temp_ArgumentDictionary);
+            return doGetUploads(inUCSAPIControl4Enqueue, string.Format("/dtsapi/2017-12-27/Owners/{0}/Uploads", inINIDownloadSRV_Setting_Dataset.OwnerID), temp_ArgumentDictionary);
         }
 
         /// <summary>
@@ -441,7 +441,7 @@ namespace DTSDownloadSRV
         /// <param name="inURI"></param>
         /// <param name="inArgumentDictionary"></param>
         /// <returns></returns>
-        JsonUpload[] doGetUplaods(UCSAPIControl4Enqueue inUCSAPIControl4Enqueue, string inURI, Dictionary<string, string> inArgumentDictionary)
+        JsonUpload[] doGetUploads(UCSAPIControl4Enqueue inUCSAPIControl4Enqueue, string inURI, Dictionary<string, string> inArgumentDictionary)
         {
             List<JsonUpload> temp_UploadSet = new List<JsonUpload>();
 
@@ -568,7 +568,7 @@ namespace DTSDownloadSRV
             temp_ArgumentDictionary.Add("Status", 100.ToString());
             temp_ArgumentDictionary.Add("SortOrder", "100");
 
-            return doGetUplaods(inUCSAPIControl4Enqueue, string.Format("/dtsapi/2017-12-27/Owners/{0}/Uploads", inINIDownloadSRV_Setting_Dataset.OwnerID), temp_ArgumentDictionary);
+            return doGetUploads(inUCSAPIControl4Enqueue, string.Format("/dtsapi/2017-12-27/Owners/{0}/Uploads", inINIDownloadSRV_Setting_Dataset.OwnerID), temp_ArgumentDictionary);
         }
 
         /// <summary>
@@ -665,7 +665,7 @@ namespace DTSDownloadSRV
 
             if (m_JsonOwners == null)
             {
-                m_NextRefreshTime_JsonOwners = new UTCDateTime(tempNow.DateTime.AddSeconds(((INIClientBase)INIDownload.INIInstance).CheckOwnerIntervalSeconds));
+                m_NextRefreshTime_JsonOwners = new UTCDateTime(tempNow.DateTime.AddSeconds(INIDownload.INIInstance.CheckOwnerIntervalSeconds));
                 return true;
             }
 
@@ -677,7 +677,7 @@ namespace DTSDownloadSRV
             // The next refresh time is moved forward from the previous due time, not from now, so
             // refreshes keep a fixed cadence. After a long gap, refreshes come back to back until
             // that time has caught up.
-            m_NextRefreshTime_JsonOwners = new UTCDateTime(m_NextRefreshTime_JsonOwners.DateTime.AddSeconds(((INIClientBase)INIDownload.INIInstance).CheckOwnerIntervalSeconds));
+            m_NextRefreshTime_JsonOwners = new UTCDateTime(m_NextRefreshTime_JsonOwners.DateTime.AddSeconds(INIDownload.INIInstance.CheckOwnerIntervalSeconds));
             return true;
         }
         JsonOwner[] m_JsonOwners;
@@ -693,7 +693,7 @@ namespace DTSDownloadSRV
         {
             Dictionary<string, string> temp_ArgumentDictionary = new Dictionary<string, string>();
             temp_ArgumentDictionary.Add("HostID", DTSEnvironments.Instance.HostID);
-            temp_ArgumentDictionary.Add("Status", 800.ToString());
+            temp_ArgumentDictionary.Add("Status", ((int)DownloadStatusCode.Restart).ToString());
             temp_ArgumentDictionary.Add("SortOrder", "100");
 
             return doGetDownloads(inUCSAPIControl4Enqueue, string.Format("/dtsapi/2017-12-27/Owners/{0}/Downloads", inJsonOwner.OwnerID), temp_ArgumentDictionary);

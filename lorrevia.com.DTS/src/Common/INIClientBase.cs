@@ -125,7 +125,7 @@ namespace lorrevia.com.DTS.Common
         /// <summary>
         /// 作業フォルダに残った継続ファイル (このプロセスの開始前に書かれたもの) をすべて削除する
         /// </summary>
-        public void CleanContinueFille()
+        public void CleanContinueFile()
         {
             DateTime processStartTime = Process.GetCurrentProcess().StartTime.ToUniversalTime();
             foreach (FileInfo continueFile in TempFolderInfo.GetFiles("*" + ContinueFileExtension))
