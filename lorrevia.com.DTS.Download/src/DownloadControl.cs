@@ -354,7 +354,7 @@ namespace lorrevia.com.DTS.Download
 
     #region 基本ダウンロード
 
-    private void doExec(string inParantThreadName)
+    private void doExec(string inParentThreadName)
     {
       var outputFileInfo = new FileInfo(DownloadContinueFile.WriteFilePath);
       // Checked before transfer so a disallowed overwrite fails without downloading anything.
@@ -380,18 +380,18 @@ namespace lorrevia.com.DTS.Download
 
       //  KeyFile
       {
-        var boxThreadName = inParantThreadName + @"/KeyFile";
-        WriteInformationMessage(boxThreadName, 7100);
+        var threadName = inParentThreadName + @"/KeyFile";
+        WriteInformationMessage(threadName, 7100);
 
         using (var queueControl = new DownloadQueueControl_KeyFile(this, KeyFile2nd, KeyFilePath))
         {
-          queueControl.Exec(boxThreadName);
+          queueControl.Exec(threadName);
           if (queueControl.Abort)
           {
             SaveContinueFile();
             SetAbort(queueControl.AbortComments);
             UCSAPIControl.CallAPI_RetryControl(API_Abort);
-            WriteWarningMessage(boxThreadName, 7000);
+            WriteWarningMessage(threadName, 7000);
             return;
           }
           if (queueControl.Cancel)
@@ -399,18 +399,18 @@ namespace lorrevia.com.DTS.Download
             SaveContinueFile();
             SetCancel(queueControl.CancelComments);
             UCSAPIControl.CallAPI_RetryControl(API_AcceptCancel);
-            WriteWarningMessage(boxThreadName, 7010);
+            WriteWarningMessage(threadName, 7010);
             return;
           }
         }
 
-        WriteInformationMessage(boxThreadName, 7110);
+        WriteInformationMessage(threadName, 7110);
       }
 
       //  Piece
       {
-        var boxThreadName = inParantThreadName + @"/Data";
-        WriteInformationMessage(boxThreadName, 7200);
+        var threadName = inParentThreadName + @"/Data";
+        WriteInformationMessage(threadName, 7200);
 
         // The key file on disk, now complete, gives the piece list for the data phase.
         KeyFileReader = new KeyFileReader(KeyFilePath);
@@ -418,13 +418,13 @@ namespace lorrevia.com.DTS.Download
 
         using (var queueControl = new DownloadQueueControl_Data(this, KeyFileReader, DownloadContinueFile.TempFilePath))
         {
-          queueControl.Exec(boxThreadName);
+          queueControl.Exec(threadName);
           if (queueControl.Abort)
           {
             SaveContinueFile();
             SetAbort(queueControl.AbortComments);
             UCSAPIControl.CallAPI_RetryControl(API_Abort);
-            WriteWarningMessage(boxThreadName, 7020);
+            WriteWarningMessage(threadName, 7020);
             return;
           }
           if (queueControl.Cancel)
@@ -432,12 +432,12 @@ namespace lorrevia.com.DTS.Download
             SaveContinueFile();
             SetCancel(queueControl.CancelComments);
             UCSAPIControl.CallAPI_RetryControl(API_AcceptCancel);
-            WriteWarningMessage(boxThreadName, 7030);
+            WriteWarningMessage(threadName, 7030);
             return;
           }
         }
 
-        WriteInformationMessage(boxThreadName, 7210);
+        WriteInformationMessage(threadName, 7210);
       }
 
       //  Move To OutputFile
@@ -449,7 +449,7 @@ namespace lorrevia.com.DTS.Download
         }
         else
         {
-          WriteInformationMessage(inParantThreadName + @"/Data", 7230);
+          WriteInformationMessage(inParentThreadName + @"/Data", 7230);
           File.Delete(DownloadContinueFile.WriteFilePath);
         }
       }

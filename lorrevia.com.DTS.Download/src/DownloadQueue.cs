@@ -12,7 +12,7 @@ namespace lorrevia.com.DTS.Download
     public DownloadQueueControlBase DownloadQueueControl { get; private set; }
     public DownloadPieceInfo DownloadPieceInfo { get; private set; }
     public int FragmentNumber { get; private set; }
-    public long FragmentPosisiton { get; private set; }
+    public long FragmentPosition { get; private set; }
 
     private int m_AccessDataLength;
     public override int AccessDataLength { get { return m_AccessDataLength; } }
@@ -44,7 +44,7 @@ namespace lorrevia.com.DTS.Download
         {
           return DownloadPieceInfo.KeyRec.SavePieceLength;
         }
-        if (FragmentPosisiton == 0)
+        if (FragmentPosition == 0)
         {
           return DownloadPieceInfo.KeyRec.SavePieceLength;
         }
@@ -60,7 +60,7 @@ namespace lorrevia.com.DTS.Download
       get
       {
         // A whole piece fetched in one request needs no Range header.
-        if (FragmentPosisiton == 0 && AccessDataLength == KeyRec.SavePieceLength)
+        if (FragmentPosition == 0 && AccessDataLength == KeyRec.SavePieceLength)
         {
           return false;
         }
@@ -73,7 +73,7 @@ namespace lorrevia.com.DTS.Download
       DownloadQueueControl = inDownloadQueueControl;
       DownloadPieceInfo = inDownloadPieceInfo;
       FragmentNumber = inFragmentNumber;
-      FragmentPosisiton = inFragmentPosition;
+      FragmentPosition = inFragmentPosition;
       m_AccessDataLength = inFragmentLength;
     }
   }

@@ -48,7 +48,7 @@ namespace lorrevia.com.DTS.Download {
 			//	S3結果
 			S3ResultInfo rslt = null;
 			//	パイプライン用リトライカウント
-			int piplineRetryCount = 0;
+			int pipelineRetryCount = 0;
 			// Loops until the piece exists; in pipeline mode the uploader may not have stored it
 			// yet.
 			while(true) {
@@ -84,7 +84,7 @@ namespace lorrevia.com.DTS.Download {
 					throw new UserException(errMsg.ToString());
 				}
 				//	リトライ回数を超えた場合は異常終了で終了
-				if(INIDownload.INIInstance.PipelineMaximumRetryCount < piplineRetryCount) {
+				if(INIDownload.INIInstance.PipelineMaximumRetryCount < pipelineRetryCount) {
 					StringBuilder errMsg = new StringBuilder();
 					errMsg.Append("Pipeline Retry Over(Piece Not Found) : ");
 					errMsg.Append(DownloadControl.StorageAccessInfo.S3RegionSystemName);
@@ -95,7 +95,7 @@ namespace lorrevia.com.DTS.Download {
 					throw new UserException(errMsg.ToString());
 				}
 				//	リトライカウント
-				piplineRetryCount++;
+				pipelineRetryCount++;
 				DownloadQueueControl.WriteWarningMessage("DownloadQueueWorker/CallS3_1st", 7300);
 				//	リトライ間隔
 				Thread.Sleep(INIDownload.INIInstance.PipelineIntervalMilliseconds);
@@ -109,7 +109,7 @@ namespace lorrevia.com.DTS.Download {
 				inst.DownloadPieceInfo.SetHeadHash(DownloadControl, rslt);
 			} else {
 				// 指定位置にコピー
-				Array.Copy(rslt.Content, 0, inst.DownloadPieceInfo.Piece, inst.FragmentPosisiton, rslt.Content.Length);
+				Array.Copy(rslt.Content, 0, inst.DownloadPieceInfo.Piece, inst.FragmentPosition, rslt.Content.Length);
 			}
 			//	ダウンロード済み数インクリメント
 			inst.DownloadPieceInfo.CountupDownloadedCount();
@@ -132,7 +132,7 @@ namespace lorrevia.com.DTS.Download {
 			// 分割コンテンツヘッダー
 			if(inDownloadQueueInstance.RangeDownload) {
 				// The range starts at the fragment offset and spans AccessDataLength bytes.
-				S3Client.SetRangeHeaders(inDownloadQueueInstance.FragmentPosisiton, inDownloadQueueInstance.AccessDataLength, headers);
+				S3Client.SetRangeHeaders(inDownloadQueueInstance.FragmentPosition, inDownloadQueueInstance.AccessDataLength, headers);
 			}
 			return headers;
 		}
@@ -157,7 +157,7 @@ namespace lorrevia.com.DTS.Download {
 			// ヘッダ情報取得
 			Dictionary<string, string> headers = doGetCallS3_2nd_Header(inst);
 			// ヘッダー取得
-			S3ResultInfo heds = S3Client.Head(
+			S3ResultInfo headResult = S3Client.Head(
 				// バケット名
 				DownloadControl.StorageAccessInfo.S3BucketName
 				// キー
@@ -168,7 +168,7 @@ namespace lorrevia.com.DTS.Download {
 				, headers
 			);
 			// アップロード済みかどうか
-			if(heds.HttpStatus != HttpStatusCode.OK) {
+			if(headResult.HttpStatus != HttpStatusCode.OK) {
 				//	エラー終了
 				StringBuilder errMsg = new StringBuilder();
 				errMsg.Append("Head Error(Piece Not Found) : ");
@@ -180,7 +180,7 @@ namespace lorrevia.com.DTS.Download {
 				throw new UserException(errMsg.ToString());
 			}
 			//	ヘッダ情報ハッシュ保存
-			inst.DownloadPieceInfo.SetHeadHash(DownloadControl, heds);
+			inst.DownloadPieceInfo.SetHeadHash(DownloadControl, headResult);
 		}
 
 		/// <summary>

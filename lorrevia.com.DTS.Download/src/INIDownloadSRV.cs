@@ -256,16 +256,16 @@ namespace lorrevia.com.DTS.Download {
 				//ダウンロードサーバ定義情報データセット情報配列が未生成の場合
 				if (m_INIDownloadSRV_Setting_Datasets == null) {
 					//ダウンロードサーバ定義情報データセット情報リスト生成
-					List<INIDownloadSRV_Setting_Dataset> workerThreadDatasetList = new List<INIDownloadSRV_Setting_Dataset>();
+					List<INIDownloadSRV_Setting_Dataset> datasetList = new List<INIDownloadSRV_Setting_Dataset>();
 					//使用するダウンロードサーバ定義情報データセットのデータセットキー毎に
 					foreach (String datasetInfo in DatasetInfos) {
 						//ダウンロードサーバ定義情報データセットを生成して登録
-						workerThreadDatasetList.Add(new INIDownloadSRV_Setting_Dataset(datasetInfo));
+						datasetList.Add(new INIDownloadSRV_Setting_Dataset(datasetInfo));
 					}
 					//ダウンロードサーバ定義情報データセットリストを起動順に並び変え
-					workerThreadDatasetList.Sort(INIDownloadSRV_Setting_Dataset.Compare);
+					datasetList.Sort(INIDownloadSRV_Setting_Dataset.Compare);
 					//ダウンロードサーバ定義情報データセットリストをダウンロードサーバ定義情報データセット情報配列で保存
-					m_INIDownloadSRV_Setting_Datasets = workerThreadDatasetList.ToArray();
+					m_INIDownloadSRV_Setting_Datasets = datasetList.ToArray();
 				}
 				//ダウンロードサーバ定義情報データセット情報配列を返す
 				return m_INIDownloadSRV_Setting_Datasets;
@@ -276,16 +276,16 @@ namespace lorrevia.com.DTS.Download {
 				//ダウンロードサーバ定義情報データセット情報配列で保持
 				m_INIDownloadSRV_Setting_Datasets = value;
 				//使用するダウンロードサーバ定義情報データセットのデータセットキーリストを生成
-				List<String> workerThreadDatasetListStringList = new List<String>();
+				List<String> datasetInfoList = new List<String>();
 				//ダウンロードサーバ定義情報データセット情報配列毎に
 				foreach(INIDownloadSRV_Setting_Dataset datasetInfo in m_INIDownloadSRV_Setting_Datasets) {
 					//データセットキーをリスト化
-					workerThreadDatasetListStringList.Add(datasetInfo.DatasetInfo);
+					datasetInfoList.Add(datasetInfo.DatasetInfo);
 				}
 				//使用するダウンロードサーバ定義情報データセットのデータセットキーリストを並び変え
-				workerThreadDatasetListStringList.Sort(String.Compare);
+				datasetInfoList.Sort(String.Compare);
 				//使用するダウンロードサーバ定義情報データセットのデータセットキーリストを保存
-				DatasetInfos = workerThreadDatasetListStringList.ToArray();
+				DatasetInfos = datasetInfoList.ToArray();
 			}
 		}
 		/// <summary>ダウンロードサーバ定義にダウンロードサーバ定義情報データセットを登録</summary>
@@ -386,9 +386,9 @@ namespace lorrevia.com.DTS.Download {
 				return true;
 			}
 			//使用ダウンロード情報設定毎に
-			foreach (INIDownloadSRV_Setting_Dataset inIDownloadSRV_Setting_Dataset in INIDownloadSRV_Setting_Datasets) {
+			foreach (INIDownloadSRV_Setting_Dataset iniSetting in INIDownloadSRV_Setting_Datasets) {
 				//ダウンロードサーバ定義ファイルのRefreshを実施
-				if (inIDownloadSRV_Setting_Dataset.INIFile.Refresh()) {
+				if (iniSetting.INIFile.Refresh()) {
 					//すでに変更されているという結果を返す
 					return true;
 				}

@@ -922,16 +922,16 @@ namespace lorrevia.com.DTS.Download
         /// CommandInfo
         /// </summary>
         /// <param name="inNow"></param>
-        /// <param name="inOuputFilePath"></param>
+        /// <param name="inOutputFilePath"></param>
         /// <param name="inUploadFileName"></param>
         /// <returns></returns>
-        public CommandInfo GetCommandInfo(UTCDateTime inNow, string inOuputFilePath, string inUploadFileName)
+        public CommandInfo GetCommandInfo(UTCDateTime inNow, string inOutputFilePath, string inUploadFileName)
         {
             return new CommandInfo(
                 CommandEnable,
                 CommandPath,
                 CommandWorkingDirectoryPath,
-                DTSDownloadFunc.GetCommandArguments(inNow, CommandArguments, inOuputFilePath, inUploadFileName),
+                DTSDownloadFunc.GetCommandArguments(inNow, CommandArguments, inOutputFilePath, inUploadFileName),
                 CommandCheckStandardErrorOutput,
                 CommandRedirectEncoding_StandardOutput,
                 CommandRedirectEncoding_StandardError,

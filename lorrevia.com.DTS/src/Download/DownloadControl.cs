@@ -299,7 +299,7 @@ namespace lorrevia.com.DTS.Download
         /// Runs the two phases in order: the key file first, because the data phase reads piece
         /// records from it.
         /// </summary>
-        private void doExec(string inParantThreadName)
+        private void doExec(string inParentThreadName)
         {
             FileInfo FileInfo_WriteFile = new FileInfo(this.DownloadContinueFile.WriteFilePath);
             if (FileInfo_WriteFile.Exists)
@@ -317,7 +317,7 @@ namespace lorrevia.com.DTS.Download
             if (this.ProgressStart != null) { this.ProgressStart(); }
 
             {
-                string MethodName = inParantThreadName + "/KeyFile";
+                string MethodName = inParentThreadName + "/KeyFile";
                 WriteInformationMessage(MethodName, 7100);
 
                 using (DownloadQueueControl_KeyFile DownloadQueueControl = new DownloadQueueControl_KeyFile(this, this.KeyFile2nd, this.KeyFilePath))
@@ -348,7 +348,7 @@ namespace lorrevia.com.DTS.Download
             }
 
             {
-                string MethodName = inParantThreadName + "/Data";
+                string MethodName = inParentThreadName + "/Data";
                 WriteInformationMessage(MethodName, 7200);
 
                 // Opened only after the key file phase has fully written the key file.

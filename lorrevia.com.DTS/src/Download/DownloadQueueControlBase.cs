@@ -99,17 +99,17 @@ namespace lorrevia.com.DTS.Download
             else
             {
                 DownloadPieceInfo DownloadPieceInfo = new DownloadPieceInfo(inKeyRec, this.TransportInfo.PieceLength);
-                int FregmentPosisiton = 0;
+                int FragmentPosition = 0;
 
                 for (int FragmentNumber = 0; FragmentNumber < DownloadPieceInfo.FragmentCount; FragmentNumber++)
                 {
                     // The last fragment takes whatever remains; for example a 2,500-byte piece
                     // with 1,000-byte fragments gives 1,000, 1,000 and 500.
-                    int FraagmentLength = DownloadPieceInfo.KeyRec.SavePieceLength - FregmentPosisiton;
-                    if (FraagmentLength > DownloadPieceInfo.FragmentLength) { FraagmentLength = DownloadPieceInfo.FragmentLength; }
+                    int FragmentLength = DownloadPieceInfo.KeyRec.SavePieceLength - FragmentPosition;
+                    if (FragmentLength > DownloadPieceInfo.FragmentLength) { FragmentLength = DownloadPieceInfo.FragmentLength; }
 
-                    DownloadQueueInstance DownloadQueueInstance = new DownloadQueueInstance(this, DownloadPieceInfo, FragmentNumber + 1, FregmentPosisiton, FraagmentLength);
-                    FregmentPosisiton += FraagmentLength;
+                    DownloadQueueInstance DownloadQueueInstance = new DownloadQueueInstance(this, DownloadPieceInfo, FragmentNumber + 1, FragmentPosition, FragmentLength);
+                    FragmentPosition += FragmentLength;
 
                     this.Enqueue(DownloadQueueInstance);
                 }

@@ -14,7 +14,7 @@ namespace lorrevia.com.DTS.Download
         public DownloadPieceInfo DownloadPieceInfo { get; private set; }
 
         public int FragmentNumber { get; private set; }
-        public long FragmentPosisiton { get; private set; }
+        public long FragmentPosition { get; private set; }
 
         public override int AccessDataLength { get { return m_AccessDataLength; } }
 
@@ -38,7 +38,7 @@ namespace lorrevia.com.DTS.Download
                 { return this.DownloadPieceInfo.KeyRec.SavePieceLength; }
                 else
                 {
-                    if (this.FragmentPosisiton == 0L)
+                    if (this.FragmentPosition == 0L)
                     { return this.DownloadPieceInfo.KeyRec.SavePieceLength; }
                     else
                     { return 0L; }
@@ -55,7 +55,7 @@ namespace lorrevia.com.DTS.Download
         {
             get
             {
-                if (this.FragmentPosisiton == 0L && m_AccessDataLength == this.KeyRec.SavePieceLength)
+                if (this.FragmentPosition == 0L && m_AccessDataLength == this.KeyRec.SavePieceLength)
                 { return false; }
                 else
                 { return true; }
@@ -67,7 +67,7 @@ namespace lorrevia.com.DTS.Download
             this.DownloadQueueControl = inDownloadQueueControl;
             this.DownloadPieceInfo = inDownloadPieceInfo;
             this.FragmentNumber = inFragmentNumber;
-            this.FragmentPosisiton = inFragmentPosition;
+            this.FragmentPosition = inFragmentPosition;
             m_AccessDataLength = inFragmentLength;
         }
     }

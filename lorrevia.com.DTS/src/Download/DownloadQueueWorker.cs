@@ -79,7 +79,7 @@ namespace lorrevia.com.DTS.Download {
 			} else {
 				//複数ファイルから１つのピースを生成する場合→頭の位置指定で配列にコピー
 				Array.Copy(lResultInfo.Content, 0, lDownloadQueueInstance.DownloadPieceInfo.Piece,
-					lDownloadQueueInstance.FragmentPosisiton, lResultInfo.Content.Length);
+					lDownloadQueueInstance.FragmentPosition, lResultInfo.Content.Length);
 			}
 			// AfterS3 waits on DownloadComplete, which depends on this count reaching the fragment
 			// total.
@@ -99,7 +99,7 @@ namespace lorrevia.com.DTS.Download {
 			}
 
 			if (inDownloadQueueInstance.RangeDownload) {
-				S3Client.SetRangeHeaders(inDownloadQueueInstance.FragmentPosisiton, inDownloadQueueInstance.AccessDataLength, lHeader);
+				S3Client.SetRangeHeaders(inDownloadQueueInstance.FragmentPosition, inDownloadQueueInstance.AccessDataLength, lHeader);
 			}
 			return lHeader;
 		}

@@ -857,10 +857,10 @@ namespace lorrevia.com.DTS.Download
 		/// The argument template is expanded for this run using the given time, output path and
 		/// uploaded file name. The stored template itself is not changed.
 		/// </summary>
-		public CommandInfo GetCommandInfo(UTCDateTime inNow, string inOuputFilePath, string inUploadFileName)
+		public CommandInfo GetCommandInfo(UTCDateTime inNow, string inOutputFilePath, string inUploadFileName)
 		{
 			return new CommandInfo(CommandEnable, CommandPath, CommandWorkingDirectoryPath,
-				DTSDownloadFunc.GetCommandArguments(inNow, CommandArguments, inOuputFilePath, inUploadFileName),
+				DTSDownloadFunc.GetCommandArguments(inNow, CommandArguments, inOutputFilePath, inUploadFileName),
 				CommandCheckStandardErrorOutput, CommandRedirectEncoding_StandardOutput, CommandRedirectEncoding_StandardError, CommandReturnCodesString);
 		}
 

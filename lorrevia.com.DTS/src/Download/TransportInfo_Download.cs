@@ -64,16 +64,16 @@ namespace lorrevia.com.DTS.Download {
 			long lMaximumQueueDataLength = UploadPieceLength;
 			// Widened to long before the multiply so a large product does not overflow int.
 			lMaximumQueueDataLength *= WorkerThreadCount;
-			long lMaxQueieDataLength;
+			long lDataCacheLength;
 			if(SpecifiedInfo.DataCacheLengthMB == null){
-				lMaxQueieDataLength = INIDownload.INIInstance.Default_DataCacheLengthMB;
+				lDataCacheLength = INIDownload.INIInstance.Default_DataCacheLengthMB;
 			} else{
-				lMaxQueieDataLength = SpecifiedInfo.DataCacheLengthMB.Value;
+				lDataCacheLength = SpecifiedInfo.DataCacheLengthMB.Value;
 			}
 			// Long arithmetic, so a large MB value does not overflow here.
-			lMaxQueieDataLength = lMaxQueieDataLength*(1024*1024);
-			if(lMaximumQueueDataLength > lMaxQueieDataLength){
-				lMaximumQueueDataLength = lMaxQueieDataLength;
+			lDataCacheLength = lDataCacheLength*(1024*1024);
+			if(lMaximumQueueDataLength > lDataCacheLength){
+				lMaximumQueueDataLength = lDataCacheLength;
 			}
 			return lMaximumQueueDataLength;
 		}
