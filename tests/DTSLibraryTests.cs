@@ -92,9 +92,9 @@ namespace Tests
             Assert.Throws<JsonCheckException>(() => JsonCommon.CheckStorageType(DatasetTypeCode.Standard, StorageTypeCode.AmazonS3_Users));
             Assert.Throws<JsonCheckException>(() => JsonCommon.CheckStorageType(DatasetTypeCode.JMA_CACHE, null));
             StorageTypeCode? s3 = StorageTypeCode.AmazonS3_Users;
-            Assert.Equal("ap-northeast-1", JsonCommon.CheckS3RegironSystemName(s3, "ap-northeast-1"));
-            Assert.Throws<JsonCheckException>(() => JsonCommon.CheckS3RegironSystemName(s3, "Tokyo"));
-            Assert.Throws<JsonCheckException>(() => JsonCommon.CheckS3RegironSystemName(null, "ap-northeast-1"));
+            Assert.Equal("ap-northeast-1", JsonCommon.CheckS3RegionSystemName(s3, "ap-northeast-1"));
+            Assert.Throws<JsonCheckException>(() => JsonCommon.CheckS3RegionSystemName(s3, "Tokyo"));
+            Assert.Throws<JsonCheckException>(() => JsonCommon.CheckS3RegionSystemName(null, "ap-northeast-1"));
             Assert.Equal("dts-bucket", JsonCommon.CheckS3BucketName(s3, "dts-bucket"));
             Assert.Throws<JsonCheckException>(() => JsonCommon.CheckS3BucketName(s3, null));
             Assert.Throws<JsonCheckException>(() => JsonCommon.CheckS3ServerSideEncoding(s3, null));

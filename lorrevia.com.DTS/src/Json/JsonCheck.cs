@@ -132,7 +132,7 @@ namespace lorrevia.com.DTS.Json {
 		/// <param name="inStorageType"></param>
 		/// <param name="inS3RegionSystemName"></param>
 		/// <returns></returns>
-		public static string CheckS3RegironSystemName(StorageTypeCode? inStorageType, string inS3RegionSystemName) {
+		public static string CheckS3RegionSystemName(StorageTypeCode? inStorageType, string inS3RegionSystemName) {
 			if(inStorageType == null) {
 				if(inS3RegionSystemName != null) { throw new JsonCheckException("Specified S3RegionSystemName"); }
 				return null;
@@ -142,12 +142,12 @@ namespace lorrevia.com.DTS.Json {
 				return null;
 			}
 			if (inS3RegionSystemName == null) { throw new JsonCheckException("Not Specified S3RegionSystemName"); }
-			string lS3RegironName;
-			var lResult = Code_AWSRegionSystemName.Check(inS3RegionSystemName, out lS3RegironName);
+			string lS3RegionName;
+			var lResult = Code_AWSRegionSystemName.Check(inS3RegionSystemName, out lS3RegionName);
 			if (lResult != Code_AWSRegionSystemName.CheckResultCode.OK) {
 				throw new JsonCheckException("Invalid S3RegionSystemName:" + inS3RegionSystemName);
 			}
-			return lS3RegironName;
+			return lS3RegionName;
 		}
 		/// <summary>
 		/// S3使用時のバケット名のチェック
@@ -537,17 +537,17 @@ namespace lorrevia.com.DTS.Json {
 		/// <summary>
 		/// DTSComments(半角スペース区切りのフォーマット返還型の文字列の３つ目のフィールドの文字列)の正式チェック
 		/// </summary>
-		/// <param name="inFiledName"></param>
+		/// <param name="inFieldName"></param>
 		/// <param name="inDTSComments"></param>
 		/// <returns></returns>
-		public static string CheckDTSComments(string inFiledName, string inDTSComments) {
+		public static string CheckDTSComments(string inFieldName, string inDTSComments) {
 			// Null passes through unchanged; only non-null text is checked and may be replaced by
 			// its checked form.
 			if(inDTSComments == null) { return null; }
 			string lCheckedComments;
 			var lResult = lorrevia.com.Bridge.Common.Code_DTSComments.Check(inDTSComments, out lCheckedComments);
 			if(lResult != Code_DTSComments.CheckResultCode.OK) {
-				throw new JsonCheckException("Invalid " + inFiledName + " (" + lResult.ToString() + ")");
+				throw new JsonCheckException("Invalid " + inFieldName + " (" + lResult.ToString() + ")");
 			}
 			return lCheckedComments;
 		}
