@@ -73,7 +73,7 @@ namespace Tests
             string folder = Path.Combine(TestRoot.Path, "edited");
             FormScript script = new FormScript()
                 .On<FormMain>(form => Select(form, "EDIT01")).Click<FormMain>("buttonEdit")
-                .On<FormObject1>(form =>
+                .On<FormDataset>(form =>
                 {
                     FormScript.Control<TextBox>(form, "textBoxFolderPath").Text = folder;
                     FormScript.Control<TextBox>(form, "textBoxFileName").Text = "%YYYYMMDD%_%UPLOADFILENAME%";
@@ -84,13 +84,13 @@ namespace Tests
                     FormScript.Control<Button>(form, "buttonOK").PerformClick();
                 })
                 .On<FormMain>(form => Select(form, "EDIT01")).Click<FormMain>("buttonEdit")
-                .On<FormObject1>(form =>
+                .On<FormDataset>(form =>
                 {
                     FormScript.Control<TextBox>(form, "textBoxFolderPath").Text = "/elsewhere";
                     FormScript.Control<ComboBox>(form, "comboBoxBandwidth").Text = "12";
                     FormScript.Control<Button>(form, "buttonOK").PerformClick();
                 })
-                .Click<FormObject1>("buttonCancel")
+                .Click<FormDataset>("buttonCancel")
                 .Click<FormMain>("buttonCancel");
             script.Run(() => new FormMain());
             INIDownloadSRV.INIInstance.RemoveINIDownloadSRV_Setting_Dataset(dataset);

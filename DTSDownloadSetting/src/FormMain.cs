@@ -102,7 +102,7 @@ namespace DTSDownloadSetting
                     return;
                 }
                 ListViewItem item = listViewDataset.SelectedItems[0];
-                using (FormObject1 form = new FormObject1((INIDownloadSRV_Setting_Dataset)item.Tag))
+                using (FormDataset form = new FormDataset((INIDownloadSRV_Setting_Dataset)item.Tag))
                 {
                     if (form.ShowDialog(this) != DialogResult.OK)
                     {

@@ -10,7 +10,7 @@ using lorrevia.com.DTS.Json;
 
 namespace DTSDownloadSetting
 {
-    public partial class FormObject1 : FormBase
+    public partial class FormDataset : FormBase
     {
         /// <summary>
         /// These are positions in tabControl1.TabPages, in the order the designer adds the pages:
@@ -34,7 +34,7 @@ namespace DTSDownloadSetting
         /// <summary>
         /// コンストラクター
         /// </summary>
-        public FormObject1(INIDownloadSRV_Setting_Dataset inINIDownloadSRV_Setting_Dataset)
+        public FormDataset(INIDownloadSRV_Setting_Dataset inINIDownloadSRV_Setting_Dataset)
         {
             InitializeComponent();
 
@@ -45,7 +45,7 @@ namespace DTSDownloadSetting
         /// <summary>
         /// フォーム　ロード　イベント
         /// </summary>
-        private void FormObject1_Load(object sender, EventArgs e)
+        private void FormDataset_Load(object sender, EventArgs e)
         {
             // The load handler does no work. All fields are filled in Shown, after the form is
             // displayed.
@@ -62,7 +62,7 @@ namespace DTSDownloadSetting
         /// <summary>
         /// フォーム　シヨン　イベント
         /// </summary>
-        private void FormObject1_Shown(object sender, EventArgs e)
+        private void FormDataset_Shown(object sender, EventArgs e)
         {
             SetCursorWait();
             try

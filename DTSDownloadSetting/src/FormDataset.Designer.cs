@@ -1,6 +1,6 @@
 namespace DTSDownloadSetting
 {
-    partial class FormObject1
+    partial class FormDataset
     {
         /// <summary>
         /// 必要なデザイナー変数です。
@@ -506,7 +506,7 @@ namespace DTSDownloadSetting
             // 
             this.openFileDialog1.FileName = "openFileDialog1";
             // 
-            // FormObject1
+            // FormDataset
             // 
             this.AcceptButton = this.buttonOK;
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
@@ -523,13 +523,13 @@ namespace DTSDownloadSetting
             this.MaximizeBox = false;
             this.MinimizeBox = false;
             this.MinimumSize = new System.Drawing.Size(367, 563);
-            this.Name = "FormObject1";
+            this.Name = "FormDataset";
             this.ShowIcon = false;
             this.ShowInTaskbar = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "Dataset";
-            this.Load += new System.EventHandler(this.FormObject1_Load);
-            this.Shown += new System.EventHandler(this.FormObject1_Shown);
+            this.Load += new System.EventHandler(this.FormDataset_Load);
+            this.Shown += new System.EventHandler(this.FormDataset_Shown);
             this.groupBoxDataset.ResumeLayout(false);
             this.groupBoxDataset.PerformLayout();
             this.tabControl1.ResumeLayout(false);
