@@ -88,7 +88,7 @@ namespace lorrevia.com.DTS.Download {
 			// Example: SavePieceLength 10000 with fragment length 4096 gives 2 whole fragments; the
 			// check below then adds one for the 1808-byte remainder. FragmentLength must not be
 			// zero.
-			FragmentCount = (int)(KeyRec.SavePieceLength / FragmentLength);
+			FragmentCount = KeyRec.SavePieceLength / FragmentLength;
 			if (FragmentLength * FragmentCount != KeyRec.SavePieceLength) {
 				FragmentCount++;
 			}
