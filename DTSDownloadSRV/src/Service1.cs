@@ -327,16 +327,16 @@ namespace DTSDownloadSRV
                     //再起動操作対象DownloadのQueue登録
                     doRestart(temp_UCSAPIControl4Enqueue);
 
-                    foreach (INIDownloadSRV_Setting_Dataset temp_INIDownloadSRV_Setting_Datasets in this.INIDownloadSRV.INIDownloadSRV_Setting_Datasets)
+                    foreach (INIDownloadSRV_Setting_Dataset temp_INIDownloadSRV_Setting_Dataset in this.INIDownloadSRV.INIDownloadSRV_Setting_Datasets)
                     {
                         //Datasetの無効化動作を考慮する
-                        if (temp_INIDownloadSRV_Setting_Datasets.Enable)
+                        if (temp_INIDownloadSRV_Setting_Dataset.Enable)
                         {
                             //通常DownloadのQueue登録
-                            doSimple(temp_UCSAPIControl4Enqueue, temp_INIDownloadSRV_Setting_Datasets);
+                            doSimple(temp_UCSAPIControl4Enqueue, temp_INIDownloadSRV_Setting_Dataset);
 
                             //再取得DownloadのQueue登録
-                            doPipeline(temp_UCSAPIControl4Enqueue, temp_INIDownloadSRV_Setting_Datasets);
+                            doPipeline(temp_UCSAPIControl4Enqueue, temp_INIDownloadSRV_Setting_Dataset);
                         }
                     }
                 }
