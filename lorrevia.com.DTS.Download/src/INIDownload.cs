@@ -107,7 +107,7 @@ namespace lorrevia.com.DTS.Download {
 		/// <summary>読込メソッド</summary>
 		protected override void Load() {
 			//状態通知間隔ミリ秒読込
-			m_WriteIntervalMilliseconds = INIFile[c_WriteIntervalMilliseconds].GetIntSingleValue(0100);
+			m_WriteIntervalMilliseconds = INIFile[c_WriteIntervalMilliseconds].GetIntSingleValue(100);
 			//パイプライン間隔ミリ秒読込
 			m_PipelineIntervalMilliseconds = INIFile[c_PipelineIntervalMilliseconds].GetIntSingleValue(1000);
 			//パイプライン最大リトライ回数読込
